@@ -63,7 +63,7 @@ namespace TextAnalysisTool.NET
                 || (null == m_GetFileTypeDescription)
                 || (null == m_GetFileTypePattern)
                 || (null == m_IsFileTypeSupported)
-                || (null == m_GetReaderForFile));
+                || (null == m_GetReaderForFile), null);
 
             // This one is optional.
             m_GetSettingsDialog = m_type.GetMethod("GetSettingsDialog", Type.EmptyTypes);
@@ -163,7 +163,7 @@ namespace TextAnalysisTool.NET
                     }
 
                     // Make sure the return type is correct.
-                    Utility.ThrowExceptionIf(!t.IsAssignableFrom(returnValue.GetType()));
+                    Utility.ThrowExceptionIf(!t.IsAssignableFrom(returnValue.GetType()), null);
                 }
                 catch (FileLoadException)
                 {
