@@ -12,6 +12,20 @@ namespace TextAnalysisTool.NET
     /// </summary>
     public class OptionsBehaviorProperties
     {
+        /// <summary>
+        /// Starts at every DefaultValue and the default font, as XmlSerializer leaves values equal
+        /// to their DefaultValue out of the file.
+        /// </summary>
+        public OptionsBehaviorProperties()
+        {
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this))
+            {
+                property.ResetValue(this);
+            }
+            LineFont = new Font(Settings.DefaultFontFamily, 10);
+            FilterColumnLayout = String.Empty;
+        }
+
         [Category("Behavior")]
         [DisplayName("Max Number of Recent Items")]
         [Description("Maximum number of recent files or recent filter files displayed in the corresponding File menus.")]
