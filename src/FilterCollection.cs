@@ -159,10 +159,10 @@ namespace TextAnalysisTool.NET
         /// <param name="destructive">a value indicating whether this filte changed operation is destructive.</param>
         private void FiltersChanged(bool destructive)
         {
-            // AddRemoveEdit marks the set dirty only for destructive changes. AnyChange also marks
+            // AddRemoveEdit marks the set dirty only for destructive changes. Always also marks
             // it dirty for enabling, disabling and reordering.
             if (((Settings.FiltersDirtied == FiltersDirtiedState.AddRemoveEdit) & destructive) ||
-                (Settings.FiltersDirtied == FiltersDirtiedState.AnyChange))
+                (Settings.FiltersDirtied == FiltersDirtiedState.Always))
             {
                 IsDirty = true;
             }

@@ -118,13 +118,13 @@ namespace TextAnalysisTool.NET
 
             // set the filter variable from the state of the ui elements
             m_filter = new MatchesTextFilter(
-                negation: false,
-                markLines: false,
+                enabled: false,
+                excluding: false,
                 foreColor: Color.Empty,
                 backColor: Color.Empty,
-                text: m_textCombo.Text,
+                str: m_textCombo.Text,
                 caseSensitive: m_caseSensitiveCheck.Checked,
-                regularExpression: m_regularExpressionCheck.Checked);
+                usesRegularExpression: m_regularExpressionCheck.Checked);
 
             // reverse the search
             m_reverse = m_reverseCheck.Checked;

@@ -1796,7 +1796,7 @@ namespace TextAnalysisTool.NET
                 bool okToPaste = (PasteTextOverwriteEnum.OverwriteAlwaysDontAsk == Settings.PasteTextOverwrite);
 
                 // If the user hasn't specified whether to paste or not: prompt them
-                if (PasteTextOverwriteEnum.PromptEveryTime == Settings.PasteTextOverwrite)
+                if (PasteTextOverwriteEnum.AlwaysAsk == Settings.PasteTextOverwrite)
                 {
                     // Bring the main window forward before showing the prompt, in case it is not on top
                     Focus();
