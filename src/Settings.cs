@@ -278,7 +278,7 @@ namespace TextAnalysisTool.NET
         private static void Reset()
         {
             FromOptions(ToDefaultOptions());
-            WindowPositionStart = FormStartPosition.WindowsDefaultLocation;
+            WindowPositionStart = FormStartPosition.WindowsDefaultBounds;
             WindowPositionState = FormWindowState.Normal;
             WindowPositionRectangle = Rectangle.Empty;
             FilterListLocation = DockStyle.Bottom;
