@@ -57,6 +57,7 @@ namespace TextAnalysisTool.NET
         {
             // Designer controls must exist before they are handed to the base fields.
             InitializeComponent();
+            m_reverseCheck.Checked = findReverse;
 
             // Hook up ui elements in the base class to the ui elements created by this class
             m_textLabelBase = m_textLabel;

@@ -1168,7 +1168,7 @@ namespace TextAnalysisTool.NET
 
                 if (DialogResult.OK == encodingDialog.ShowDialog(this))
                 {
-                    m_textAnalysisTool.SetCurrentEncoding(encodingDialog.EncodingName);
+                    m_textAnalysisTool.SetCurrentEncoding(encodingDialog.IsSystemDefault ? null : encodingDialog.EncodingName);
                 }
             }
         }
@@ -1313,7 +1313,7 @@ namespace TextAnalysisTool.NET
         {
             int oldTabSize = Settings.TabSize;
 
-            Encoding oldEncoding = m_textAnalysisTool.CurrentEncoding;
+            string oldEncodingName = Settings.DefaultEncodingName;
 
             Settings.FromOptions(options);
 
@@ -1327,7 +1327,7 @@ namespace TextAnalysisTool.NET
             }
 
             // if the encoding changed, inform the application
-            if (String.Compare(oldEncoding.WebName, Settings.DefaultEncodingName, ignoreCase: true) != 0)
+            if (String.Compare(oldEncodingName, Settings.DefaultEncodingName, ignoreCase: true) != 0)
             {
                 m_textAnalysisTool.SetCurrentEncoding(Settings.DefaultEncodingName);
             }
