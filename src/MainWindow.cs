@@ -1356,7 +1356,7 @@ namespace TextAnalysisTool.NET
             bool filtersSelected = m_filterCollectionDisplay.FiltersSelected;
             // Clipboard state is read on each opening, so Paste reflects whatever is on the
             // clipboard at that moment.
-            bool clipTextAvailable = Clipboard.GetDataObject().GetDataPresent(DataFormats.UnicodeText);
+            bool clipTextAvailable = Clipboard.ContainsData(DataFormats.UnicodeText);
             bool clipFiltersAvailable = FilterCollectionDisplay.ClipboardContainsFilters;
             FullyEnabledMenuItem menuItem = (FullyEnabledMenuItem)sender;
 
