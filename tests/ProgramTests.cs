@@ -115,7 +115,7 @@ namespace TextAnalysisTool.NET.Tests
             string pluginPath = Path.Combine(Path.GetDirectoryName(typeof(CTextAnalysisTool).Assembly.Location), "TATPlugin_Reverse.dll");
             if (!File.Exists(pluginPath))
             {
-                var parameters = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, pluginPath);
+                var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll" }, pluginPath);
                 var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, @"
                     using System; using System.IO; using System.Linq;
                     public class ReversePlugin {
