@@ -24,10 +24,9 @@ namespace User32StandIn
 		const int														LB_ERR																				= -1;
 
 		const BindingFlags									NonPublic																			= BindingFlags.NonPublic | BindingFlags.Instance;
-		static readonly FieldInfo						s_focusedItem																	= typeof( ListBox ).GetField( "focused_item", NonPublic );
 		static readonly FieldInfo						s_anchor																			= typeof( ListBox ).GetField( "anchor", NonPublic );
 		static readonly FieldInfo						s_hScrollBar																	= typeof( ListBox ).GetField( "hscrollbar", NonPublic );
-		static readonly PropertyInfo				s_focusedItemProperty													= typeof( ListBox ).GetProperty( "FocusedItem", NonPublic );
+		static readonly PropertyInfo				s_focusedItem																	= typeof( ListBox ).GetProperty( "FocusedItem", NonPublic );
 		static readonly FieldInfo						s_selection																		= typeof( ListBox.SelectedIndexCollection ).GetField( "selection", NonPublic );
 		static readonly FieldInfo						s_sortingNeeded																= typeof( ListBox.SelectedIndexCollection ).GetField( "sorting_needed", NonPublic );
 		static readonly MethodInfo					s_addCore																			= typeof( ListBox.SelectedIndexCollection ).GetMethod( "AddCore", NonPublic );
@@ -85,7 +84,7 @@ namespace User32StandIn
 					{
 						// Selecting one row also makes it the caret and the anchor for Shift+click.
 						s_addCore.Invoke( selected, new object[] { index } );
-						s_focusedItemProperty.SetValue( listBox, index, null );
+						s_focusedItem.SetValue( listBox, index, null );
 						s_anchor.SetValue( listBox, index );
 					}
 					return IntPtr.Zero;
@@ -107,7 +106,7 @@ namespace User32StandIn
 				case LB_GETCARETINDEX:
 				{
 					// Mono has no caret row until one is clicked or set; Windows starts at row 0.
-					return new IntPtr( Math.Max( 0, (int)s_focusedItem.GetValue( listBox ) ) );
+					return new IntPtr( Math.Max( 0, (int)s_focusedItem.GetValue( listBox, null ) ) );
 				}
 				case WM_HSCROLL:
 				{
