@@ -39,6 +39,8 @@ namespace TextAnalysisTool.NET
         public FullyEnabledMenuItem(string text, System.Drawing.Image image, EventHandler onClick, Keys shortcutKeys)
             : base(text, image, onClick, shortcutKeys)
         {
+            // Mono's base constructor drops the keys.
+            ShortcutKeys = shortcutKeys;
         }
 
         /// <summary>
