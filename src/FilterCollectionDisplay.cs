@@ -639,7 +639,8 @@ namespace TextAnalysisTool.NET
 
         protected override void OnLayout(LayoutEventArgs levent)
         {
-            if (!Settings.RememberFilterColumnLayout)
+            // Mono's ListView lays out in its constructor, before CreateColumns has measured a width.
+            if (!Settings.RememberFilterColumnLayout && 0 <= m_columnWidthDifference)
             {
                 // E.g. a difference of 377 on an 1100 px client gives Pattern 723; the width is
                 // clamped at 0 when the view is narrower than the fixed columns.
