@@ -356,7 +356,9 @@ namespace TextAnalysisTool.NET
                 (Filter)m_filterCollection.Filters[currentIndex],
                 (Filter)m_filterCollection.Filters[newIndex]);
             // The list is assumed to have been rebuilt by the collection's change handling before
-            // this, so Items[newIndex] already shows the swapped order.
+            // this, so Items[newIndex] already shows the swapped order; the rebuild reselected the
+            // old row, which now holds the other filter.
+            Items[currentIndex].Selected = false;
             Items[newIndex].Selected = true;
             Items[newIndex].Focused = true;
         }
