@@ -523,6 +523,11 @@ namespace TextAnalysisTool.NET
 			if( -1 == e.Index )
 				return;
 
+			// Mono repaints at once when the colours change, before LB_SETCOUNT has given the
+			// row count of newly shown lines; rows past them are drawn after it.
+			if( CurrentDisplayLines.Count <= e.Index )
+				return;
+
 			if( !e.Graphics.IsVisible( e.Bounds ) )
 				return;
 

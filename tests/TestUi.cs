@@ -15,15 +15,16 @@ namespace TextAnalysisTool.NET.Tests
     /// </summary>
     static class TestUi
     {
+        static int s_nesting;
+
         public static MainWindow Window(CTextAnalysisTool tool)
         {
-            return (MainWindow)typeof(CTextAnalysisTool).GetField("m_mainWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool);
+            return (MainWindow)Field(tool, "m_mainWindow");
         }
 
         public static LineCollectionDisplayListBox LineView(CTextAnalysisTool tool)
         {
-            var display = (LineCollectionDisplay)typeof(CTextAnalysisTool).GetField("m_lineCollectionDisplay", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool);
-            return display.ListBox;
+            return ((LineCollectionDisplay)Field(tool, "m_lineCollectionDisplay")).ListBox;
         }
 
         public static ToolStripMenuItem Menu(Form form, params string[] path)
@@ -32,33 +33,56 @@ namespace TextAnalysisTool.NET.Tests
             ToolStripMenuItem item = null;
             foreach (string text in path)
             {
-                item = items.OfType<ToolStripMenuItem>().First(i => i.Text.Replace("&", "") == text);
+                item = items.OfType<ToolStripMenuItem>().First(i => (i.Text ?? "").Replace("&", "") == text);
                 items = item.DropDownItems;
             }
             return item;
         }
 
         /// <summary>
-        /// Runs the action while a timer closes every message box it opens; returns their texts.
+        /// Runs the action while a timer answers every message box it opens (with the button of
+        /// the given result, or by closing it) and hands the first other modal dialog to
+        /// onDialog; returns the message boxes' texts.
         /// </summary>
-        public static List<string> CloseMessageBoxes(Action action)
+        public static List<string> CloseMessageBoxes(Action action, DialogResult answer = DialogResult.None, Action<Form> onDialog = null)
         {
             var texts = new List<string>();
+            int level = ++s_nesting;
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    // Only the innermost call answers.
+                    if (level != s_nesting)
+                        return;
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                     {
-                        texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                        box.Close();
+                        if (box.GetType().Name != "MessageBoxForm")
+                        {
+                            Action<Form> handle = onDialog ?? (f => f.Close());
+                            onDialog = null;
+                            handle(box);
+                            continue;
+                        }
+                        texts.Add((string)Field(box, "msgbox_text"));
+                        Button button = ((Button[])Field(box, "buttons")).FirstOrDefault(b => b != null && b.Text.Replace("&", "") == answer.ToString());
+                        if (button != null)
+                            button.PerformClick();
+                        else
+                            box.Close();
                     }
                 };
                 timer.Start();
-                action();
+                try { action(); }
+                finally { s_nesting--; }
                 Application.DoEvents();
             }
             return texts;
+        }
+
+        public static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         /// <summary>
@@ -77,12 +101,13 @@ namespace TextAnalysisTool.NET.Tests
                     timer.Stop();
                     try { check(tool); }
                     catch (Exception ex) { failure = ex; }
+                    tool.FilterCollection.ClearDirtyFlag();
                     Window(tool).Close();
                 };
                 timer.Start();
                 List<string> texts = CloseMessageBoxes(() => tool.Run(args));
                 if (failure != null)
-                    throw failure;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
                 return texts;
             }
         }
