@@ -275,6 +275,7 @@ namespace TextAnalysisTool.NET.Tests
         {
             TestUi.Run(new string[0], tool =>
             {
+                TestUi.Menu(TestUi.Window(tool), "View", "Encoding", "Windows 1252").PerformClick();
                 TestUi.CloseMessageBoxes(TestUi.Menu(TestUi.Window(tool), "Edit", "Preferences...").PerformClick, onDialog: dialog =>
                 {
                     var grid = dialog.Controls.OfType<PropertyGrid>().Single();
@@ -282,6 +283,8 @@ namespace TextAnalysisTool.NET.Tests
                     ((Button)dialog.AcceptButton).PerformClick();
                 });
                 Assert.Equal(2, Settings.TabSize);
+                // The default encoding did not change, so the chosen one stays.
+                Assert.Equal("windows-1252", tool.CurrentEncoding.WebName);
                 Settings.TabSize = 4;
                 Settings.Load();
                 Assert.Equal(2, Settings.TabSize);
