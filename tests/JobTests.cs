@@ -284,7 +284,7 @@ namespace TextAnalysisTool.NET.Tests
                 });
                 Assert.Equal(2, Settings.TabSize);
                 // The default encoding did not change, so the chosen one stays.
-                Assert.Equal("windows-1252", tool.CurrentEncoding.WebName);
+                Assert.Equal(1252, tool.CurrentEncoding.CodePage);
                 Settings.TabSize = 4;
                 Settings.Load();
                 Assert.Equal(2, Settings.TabSize);
