@@ -784,6 +784,10 @@ namespace TextAnalysisTool.NET
 
 		public void Run(string[] args)
 		{
+			// Display the empty lines and filters first (start the ball rolling!), so that /config
+			// and any message shown before a file is loaded find the line view filled.
+			LinesChanged();
+
 			// Find, and load, plugins
 			FileInfo myFileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
 			// Plug-ins load only from files named TATPlugin_*.dll beside the executable. A file
@@ -822,7 +826,6 @@ namespace TextAnalysisTool.NET
 
 			// Process command line arguments
 			bool haveLoadedLines = false;
-			bool haveLoadedFilters = false;
 			bool haveOverriddenSettings = false;
 			int lineNumberToSelect = 0;
 			if (args.Length > 0)
@@ -842,7 +845,6 @@ namespace TextAnalysisTool.NET
 							// Passing false appends, so several /filters arguments combine rather
 							// than replace one another.
 							LoadFiltersFromFile(specifiedValue, false);
-							haveLoadedFilters = true;
 						}
 						else if (String.Equals("config", recognizedArg) && (!String.IsNullOrEmpty(specifiedValue)))
 						{
@@ -891,12 +893,6 @@ namespace TextAnalysisTool.NET
 						}
 					}
 				}
-			}
-
-			// Load empty filters if necessary (start the ball rolling!)
-			if (!haveLoadedLines && !haveLoadedFilters)
-			{
-				LinesChanged();
 			}
 
 			// Select the specified line, if any, and the line was loaded from an input file

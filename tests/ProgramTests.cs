@@ -27,6 +27,25 @@ namespace TextAnalysisTool.NET.Tests
                 Assert.Equal("beta", TestUi.LineView(tool).GetSelectedLineText());
             });
             Assert.Empty(messages);
+
+            // /config before the file: the preferences apply before any lines are shown.
+            string config = TestUi.TempFile(".xml");
+            Settings.ExportConfiguration(config, new OptionsBehaviorProperties { ShowLineNumbers = false, TabSize = 8 });
+            try
+            {
+                messages = TestUi.Run(new[] { "/config:" + config, log }, tool =>
+                {
+                    Assert.Equal(3, tool.NumberLinesLoaded);
+                    Assert.False(Settings.ShowLineNumbers);
+                    Assert.Equal(8, Settings.TabSize);
+                });
+                Assert.Empty(messages);
+            }
+            finally
+            {
+                Settings.FromOptions(Settings.ToDefaultOptions());
+                Settings.Save();
+            }
         }
 
         [Fact]
