@@ -52,6 +52,7 @@ namespace TextAnalysisTool.NET
         readonly FullyEnabledMenuItem m_menuRemove;
         bool m_updatingDisplay;
         bool m_filterDragInProgress;
+        bool m_doubleClicked;
         const string CLIPBOARD_DATA_FILTER_FORMAT = "TEXTANALYSISTOOL.NET_FILTERS";
         SolidBrush m_backgroundBrush;
         Pen m_selectionRectanglePen;
@@ -262,6 +263,35 @@ namespace TextAnalysisTool.NET
         void FilterCollectionDisplay_MouseDown(object sender, MouseEventArgs e)
         {
             m_mouseDownPoint = e.Location;
+            // Under Mono a double-click reaches MouseDown rather than WndProc, and the list view
+            // then toggles the clicked row's check box, without taking a changed NewValue from
+            // ItemCheck. While the flag is set ItemChecked leaves the filter alone; once the click
+            // has been handled the check boxes are set back from the filters and the dialog opens.
+            if (e.Clicks == 2)
+            {
+                m_doubleClicked = true;
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    foreach (ListViewItem item in Items)
+                    {
+                        item.Checked = ((Filter)m_filterCollection.Filters[item.Index]).Enabled;
+                    }
+                    m_doubleClicked = false;
+                    EditOrAddFilter();
+                });
+            }
+        }
+
+        void EditOrAddFilter()
+        {
+            if (SelectedFilter != null)
+            {
+                m_textAnalysisTool.ShowEditFilterDialog(SelectedFilter);
+            }
+            else
+            {
+                m_textAnalysisTool.ShowAddFilterDialog();
+            }
         }
 
         public void DoFind(FilterFindAction tag)
@@ -545,7 +575,7 @@ namespace TextAnalysisTool.NET
             if (e != null && e.Item != null)
             {
                 var filter = (Filter)m_filterCollection.Filters[e.Item.Index];
-                if (!m_updatingDisplay)
+                if (!m_updatingDisplay && !m_doubleClicked)
                 {
                     m_filterCollection.SetEnable(filter, e.Item.Checked);
                 }
@@ -694,14 +724,7 @@ namespace TextAnalysisTool.NET
             // never toggles a checkbox or starts a label edit. A blank area opens Add.
             if (m.Msg == WM_LBUTTONDBLCLK)
             {
-                if (SelectedFilter != null)
-                {
-                    m_textAnalysisTool.ShowEditFilterDialog(SelectedFilter);
-                }
-                else
-                {
-                    m_textAnalysisTool.ShowAddFilterDialog();
-                }
+                EditOrAddFilter();
             }
             else if (m.Msg == LVM_SETCOLUMNORDERARRAY)
             {

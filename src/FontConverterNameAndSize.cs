@@ -16,22 +16,15 @@ namespace TextAnalysisTool.NET
 
             foreach (PropertyDescriptor Prop in PropColl)
             {
-                // Names match case-sensitively; every property other than Name and Size is
-                // collected for removal, leaving only those two.
-                if ((Prop.Name != "Name") && ((Prop.Name != "Size")))
+                // Names match case-sensitively; only Name and Size are kept. A new collection is
+                // returned, as the base one may be read-only (it is under Mono).
+                if ((Prop.Name == "Name") || ((Prop.Name == "Size")))
                 {
                     Props.Add(Prop);
                 }
             }
 
-            // Removal happens in a second pass so the collection is not changed while it is being
-            // enumerated.
-            foreach (PropertyDescriptor Prop in Props)
-            {
-                PropColl.Remove(Prop);
-            }
-
-            return PropColl;
+            return new PropertyDescriptorCollection(Props.ToArray());
         }
     }
 }

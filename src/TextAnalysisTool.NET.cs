@@ -227,7 +227,7 @@ namespace TextAnalysisTool.NET
 						// GetData returns null when no Unicode text is present; StringReader then
 						// throws ArgumentNullException, which is turned into the format message
 						// below.
-						using (TextReader sr = new StringReader((string)Clipboard.GetDataObject().GetData(DataFormats.UnicodeText)))
+						using (TextReader sr = new StringReader((string)Clipboard.GetData(DataFormats.UnicodeText)))
 						{
 							// Text that is already decoded is recorded as UTF-8 so that saved
 							// settings and the UI show a real encoding. SetCurrentEncoding also
@@ -534,7 +534,7 @@ namespace TextAnalysisTool.NET
 			{
                 DataObject areg = new DataObject();
                 areg.SetData(DataFormats.Html, ConvertToHtmlClipboardFormat(m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(true)));
-                areg.SetData(DataFormats.UnicodeText, false, m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(false));
+                areg.SetData(DataFormats.UnicodeText, m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(false));
 				Clipboard.SetDataObject(areg, true);
 			}
 			catch (ExternalException e)

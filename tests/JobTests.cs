@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -119,6 +120,34 @@ namespace TextAnalysisTool.NET.Tests
         }
 
         [Fact]
+        public void DoubleClickEditsAFilterOrAddsOneBelowTheLast()
+        {
+            TestUi.Run(new[] { TestUi.TempFile(".log", Lines) }, tool =>
+            {
+                var display = (FilterCollectionDisplay)TestUi.Field(TestUi.Window(tool), "m_filterCollectionDisplay");
+                tool.FilterCollection.Add(TextFilter("error"));
+                // Mono's list view takes the mouse in an inner control: a double-click is sent there.
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var inner = (Control)typeof(ListView).GetField("item_control", flags).GetValue(display);
+                Func<int, string> doubleClick = y =>
+                {
+                    string title = null;
+                    TestUi.CloseMessageBoxes(() =>
+                    {
+                        foreach (int msg in new[] { 0x0201, 0x0202, 0x0203, 0x0202 })
+                            typeof(Control).GetMethod("WndProc", flags).Invoke(inner, new object[] { Message.Create(inner.Handle, msg, (IntPtr)(msg == 0x0202 ? 0 : 1), (IntPtr)(y << 16 | 100)) });
+                        Application.DoEvents();
+                    }, onDialog: dialog => { title = dialog.Text; dialog.Close(); });
+                    return title;
+                };
+
+                Assert.Equal("Edit Filter", doubleClick(display.Items[0].Bounds.Y + 3));
+                Assert.True(display.Items[0].Checked && ((Filter)tool.FilterCollection.Filters[0]).Enabled);
+                Assert.Equal("Add Filter", doubleClick(display.Items[0].Bounds.Bottom + 20));
+            });
+        }
+
+        [Fact]
         public void ShowOnlyFilteredLinesHidesTheOthersAndShowsTheIndicator()
         {
             TestUi.Run(new[] { TestUi.TempFile(".log", Lines) }, tool =>
@@ -170,7 +199,8 @@ namespace TextAnalysisTool.NET.Tests
                 TestUi.Menu(TestUi.Window(tool), "Edit", "Select All").PerformClick();
                 string html = TestUi.LineView(tool).GetSelectedLinesAsString(true);
                 Assert.Contains("<span style=\"background-color:#040506;color:#010203\">1 error one</span>", html);
-                Assert.Equal(4, TestUi.LineView(tool).GetSelectedLinesAsString(false).Split('\n').Length - 1);
+                TestUi.Menu(TestUi.Window(tool), "Edit", "Copy").PerformClick();
+                Assert.Equal("1 error one\r\n2 warn two\r\n3 error three\r\n4 info four\r\n", Clipboard.GetText());
 
                 string saved = TestUi.TempFile(".txt");
                 tool.SaveCurrentLinesToFile(saved);
@@ -283,6 +313,9 @@ namespace TextAnalysisTool.NET.Tests
                     ((Button)dialog.AcceptButton).PerformClick();
                 });
                 Assert.Equal(2, Settings.TabSize);
+                // The Line Font row expands to its Name and Size.
+                var lineFont = TypeDescriptor.GetProperties(typeof(OptionsBehaviorProperties))["LineFont"];
+                Assert.Equal(new[] { "Name", "Size" }, lineFont.Converter.GetProperties(new Font(Settings.DefaultFontFamily, 10)).Cast<PropertyDescriptor>().Select(p => p.Name).OrderBy(n => n));
                 // The default encoding did not change, so the chosen one stays.
                 Assert.Equal(1252, tool.CurrentEncoding.CodePage);
                 Settings.TabSize = 4;

@@ -2,6 +2,7 @@ using System.CodeDom.Compiler;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -52,7 +53,9 @@ namespace TextAnalysisTool.NET.Tests
         public void CommandLineRefusesBadArguments()
         {
             string config = TestUi.TempFile(".xml", "not a configuration");
-            var messages = TestUi.Run(new[] { "/line:x", "/bogus", "/config:" + config, "/config:" + config }, tool => { });
+            Clipboard.Clear();
+            var messages = TestUi.Run(new[] { "/clipboard", "/line:x", "/bogus", "/config:" + config, "/config:" + config }, tool => { });
+            Assert.Contains(messages, m => m.Contains("The data on the clipboard is in an unsupported format."));
             Assert.Contains(messages, m => m.Contains("/Line"));
             Assert.Contains(messages, m => m.Contains("/bogus"));
             Assert.Contains(messages, m => m.Contains("/Config flag has already been supplied"));
