@@ -82,9 +82,8 @@ namespace TextAnalysisTool.NET
             Color.Empty         // 22. add this for a custom color choice
         };
         /// <summary>
-        /// Points at one of the shared static arrays until AddIndeterminateColor copies it, so a
-        /// custom colour stored before that copy changes the shared array for every instance of the
-        /// same kind.
+        /// This control's own copy of one of the shared static arrays, so a custom colour stored in
+        /// it leaves every other instance of the same kind alone.
         /// </summary>
         private Color [] m_colorsArray;
         /// <summary>
@@ -122,7 +121,7 @@ namespace TextAnalysisTool.NET
                 if (m_chooseBackgroundColors != value)
                 {
                     m_chooseBackgroundColors = value;
-                    m_colorsArray = m_chooseBackgroundColors ? m_backColors : m_foreColors;
+                    m_colorsArray = (Color[])(m_chooseBackgroundColors ? m_backColors : m_foreColors).Clone();
                     // Reset before the items are rebuilt so the custom slot matches the new array,
                     // e.g. 22 for background colours and 34 for foreground.
                     m_customColorIndex = m_colorsArray.Length - 1;
@@ -145,7 +144,7 @@ namespace TextAnalysisTool.NET
             DrawMode = DrawMode.OwnerDrawFixed;
             DropDownStyle = ComboBoxStyle.DropDownList;
             SelectedIndexChanged += new EventHandler(ColorComboBox_SelectedIndexChanged);
-            this.m_colorsArray = m_chooseBackgroundColors ? m_backColors : m_foreColors;
+            this.m_colorsArray = (Color[])(m_chooseBackgroundColors ? m_backColors : m_foreColors).Clone();
             this.m_customColorIndex = m_colorsArray.Length - 1;
             Items.Clear();
             foreach (var color in m_colorsArray)
@@ -163,8 +162,7 @@ namespace TextAnalysisTool.NET
         public void AddIndeterminateColor()
         {
             m_haveIndeterminateColor = true;
-            // Copying makes a new array for this control, so custom colours stored from now on no
-            // longer touch the shared static array.
+            // The entries move up one place in a new, longer array.
             var newColorArray = new Color[m_colorsArray.Length + 1];
             newColorArray[0] = Color.Empty;     // indeterminate colors are treated like default colors for drawing purposes
             for (int i = 0; i < m_colorsArray.Length; i++)
@@ -225,11 +223,13 @@ namespace TextAnalysisTool.NET
                 if (Color.Empty != value)
                 {
                     // Matching on RGB alone ignores alpha and the colour name, so a known colour
-                    // and an equal ARGB value select the same entry.
+                    // and an equal ARGB value select the same entry. Empty entries (the default
+                    // after AddIndeterminateColor, an unset custom slot) are no colour to match.
                     for (int index = 1; index < m_colorsArray.Length; ++index)
                     {
                         var color = m_colorsArray [index];
-                        if (value.R == color.R && 
+                        if (!color.IsEmpty &&
+                            value.R == color.R && 
                             value.G == color.G && 
                             value.B == color.B)
                         {

@@ -893,7 +893,10 @@ namespace TextAnalysisTool.NET
 
         private void FileLoadFilters_Click(object sender, EventArgs e)
         {
-            FileLoadOrAddFilters(true);
+            if (!SaveFiltersIfNeeded())
+            {
+                FileLoadOrAddFilters(true);
+            }
         }
 
         private void FileAppendFilters_Click(object sender, EventArgs e)

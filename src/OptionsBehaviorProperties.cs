@@ -265,8 +265,8 @@ namespace TextAnalysisTool.NET
                 FilterHighlightBoxColor = this.FilterHighlightBoxColor,
                 HighlightTextColor = this.HighlightTextColor,
                 LineFont = CTextAnalysisTool.SafeCreateFont(
-                    Settings.FontFamily,
-                    Settings.FontSize,
+                    this.LineFont.FontFamily.Name,
+                    this.LineFont.Size,
                     100,
                     null),
                 DefaultEncodingName = DefaultEncodingName,

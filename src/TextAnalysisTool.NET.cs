@@ -490,8 +490,8 @@ namespace TextAnalysisTool.NET
 						details = e.Message;
 					}
 					ShowMessageBox("An error occurred while attempting to read the file: {0}.", StringExtensions.ShortenPath(fileName, MaxPathShownInError), details, MessageBoxIcon.Error);
-					// Any read failure removes all current filters, even on Append.
-					m_filterCollection.RemoveAll();
+					// A failed Load removes all current filters; a failed Append keeps them.
+					if (op == FiltersFileOperations.Load) m_filterCollection.RemoveAll();
 				}
 			}
 		}

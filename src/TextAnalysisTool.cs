@@ -476,10 +476,12 @@ namespace TextAnalysisTool.NET
                         details = e.Message;
                     }
                     ShowMessageBox("An error occurred while attempting to read the file: {0}.", fileName.ShortenPath(MaxPathShownInError), details, MessageBoxIcon.Stop);
-                    // Any read failure removes every filter, including ones present before an
-                    // Append. This happens because parsed filters are only applied after the whole
-                    // file succeeds, yet the catch still clears the collection.
-                    m_filterCollection.RemoveAll();
+                    // A failed Load removes every filter; a failed Append keeps the ones present
+                    // before it, since parsed filters are only applied after the whole file succeeds.
+                    if (FiltersFileOperations.Load == op)
+                    {
+                        m_filterCollection.RemoveAll();
+                    }
                 }
             }
         }

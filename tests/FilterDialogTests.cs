@@ -47,6 +47,11 @@ namespace TextAnalysisTool.NET.Tests
                 Assert.Equal(Color.Yellow.ToArgb(), filter.BackgroundColor.ToArgb());
                 Assert.Equal("errors", filter.Description);
             }
+            // A custom colour stays in its own box: another box's custom entry is still empty.
+            new ColorComboBox(true).SelectedColor = Color.FromArgb(1, 2, 3);
+            var other = new ColorComboBox(true);
+            other.SelectedIndex = other.Items.Count - 1;
+            Assert.Equal(Color.Empty, other.SelectedColor);
         }
 
         [Fact]
@@ -79,15 +84,16 @@ namespace TextAnalysisTool.NET.Tests
             {
                 Assert.Equal(Resource.MultipleValuesTextboxText, Get<ComboBox>(dialog, "m_textCombo").Text);
                 Assert.Equal(CheckState.Indeterminate, Get<CheckBox>(dialog, "m_regularExpressionCheck").CheckState);
-                Get<ColorComboBox>(dialog, "m_foreColorCombo").SelectedColor = Color.Green;
+                // Black is not the default entry that "multiple" moves down to second place.
+                Get<ColorComboBox>(dialog, "m_foreColorCombo").SelectedColor = Color.Black;
                 ClickOK(dialog);
 
                 Assert.Null(dialog.FilterObject);
                 var x = (MatchesTextFilter)dialog.FilterList[0];
                 var y = (MatchesTextFilter)dialog.FilterList[1];
                 Assert.Equal(2, dialog.FilterList.Count);
-                Assert.Equal(Color.Green.ToArgb(), x.ForegroundColor.ToArgb());
-                Assert.Equal(Color.Green.ToArgb(), y.ForegroundColor.ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), x.ForegroundColor.ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), y.ForegroundColor.ToArgb());
                 Assert.True(x.Enabled && !x.Excluding && x.CaseSensitive && !x.RegularExpression);
                 Assert.True(!y.Enabled && y.Excluding && !y.CaseSensitive && y.RegularExpression);
                 Assert.Equal(new[] { "abc", @"x\d" }, new[] { x.Text, y.Text });

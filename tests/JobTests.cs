@@ -120,6 +120,15 @@ namespace TextAnalysisTool.NET.Tests
         }
 
         [Fact]
+        public void AFilterWorkItemThatFailsReachesTheWaitingCaller()
+        {
+            System.Threading.WaitCallback fails = _ => throw new InvalidOperationException("filter failed");
+            System.Threading.WaitCallback works = _ => { };
+            var runner = new ToolBox.WorkItemRunner();
+            Assert.Throws<InvalidOperationException>(() => runner.RunWorkItemsToCompletion(new[] { works, fails }));
+        }
+
+        [Fact]
         public void DoubleClickEditsAFilterOrAddsOneBelowTheLast()
         {
             TestUi.Run(new[] { TestUi.TempFile(".log", Lines) }, tool =>
@@ -169,7 +178,11 @@ namespace TextAnalysisTool.NET.Tests
                 tool.SaveFiltersToFile(TestUi.TempFile(".tat"));
                 tool.FilterCollection.Add(TextFilter("error"));
                 Assert.Contains("*", TestUi.Window(tool).Text);
-                var messages = TestUi.CloseMessageBoxes(TestUi.Menu(TestUi.Window(tool), "Filters", "Remove All Filters").PerformClick, DialogResult.No);
+                // Load Filters asks first; Cancel leaves the filters as they are.
+                var messages = TestUi.CloseMessageBoxes(TestUi.Menu(TestUi.Window(tool), "File", "Load Filters...").PerformClick, DialogResult.Cancel);
+                Assert.Contains("Do you want to save the filters?", Assert.Single(messages));
+                Assert.Single(tool.FilterCollection.Filters);
+                messages = TestUi.CloseMessageBoxes(TestUi.Menu(TestUi.Window(tool), "Filters", "Remove All Filters").PerformClick, DialogResult.No);
                 Assert.Contains("Do you want to save the filters?", Assert.Single(messages));
                 Assert.Empty(tool.FilterCollection.Filters);
             });
@@ -313,6 +326,9 @@ namespace TextAnalysisTool.NET.Tests
                     ((Button)dialog.AcceptButton).PerformClick();
                 });
                 Assert.Equal(2, Settings.TabSize);
+                // A copy of the options keeps their own line font.
+                var options = new OptionsBehaviorProperties { LineFont = new Font(Settings.DefaultFontFamily, 14) };
+                Assert.Equal(14, options.Clone().LineFont.Size);
                 // The Line Font row expands to its Name and Size.
                 var lineFont = TypeDescriptor.GetProperties(typeof(OptionsBehaviorProperties))["LineFont"];
                 Assert.Equal(new[] { "Name", "Size" }, lineFont.Converter.GetProperties(new Font(Settings.DefaultFontFamily, 10)).Cast<PropertyDescriptor>().Select(p => p.Name).OrderBy(n => n));

@@ -90,7 +90,7 @@ namespace TextAnalysisTool.NET.Tests
         }
 
         [Fact]
-        public void BadFilterFileGivesMessageAndClearsFilters()
+        public void BadFilterFileGivesMessageAppendKeepsAndLoadClearsFilters()
         {
             string file = TestUi.TempFile(".tat", "<TextAnalysisTool.NET version=\"1\"><filters>",
                 "<filter enabled=\"maybe\" excluding=\"n\" type=\"matches_text\" case_sensitive=\"n\" regex=\"n\" text=\"x\"/>",
@@ -98,7 +98,10 @@ namespace TextAnalysisTool.NET.Tests
             using (var tool = new CTextAnalysisTool())
             {
                 tool.FilterCollection.Add(new MatchesTextFilter(true, false, Color.Empty, Color.Empty, "x", false, false));
-                var messages = TestUi.CloseMessageBoxes(() => tool.LoadFiltersFromFile(file));
+                var messages = TestUi.CloseMessageBoxes(() => tool.LoadFiltersFromFile(file, false));
+                Assert.Contains("not a valid", Assert.Single(messages));
+                Assert.Single(tool.FilterCollection.Filters);
+                messages = TestUi.CloseMessageBoxes(() => tool.LoadFiltersFromFile(file));
                 Assert.Contains("not a valid", Assert.Single(messages));
                 Assert.Empty(tool.FilterCollection.Filters);
             }

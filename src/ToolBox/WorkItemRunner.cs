@@ -9,6 +9,7 @@ namespace ToolBox
         #region Ctor and state
 
         int m_pendingItems;
+        Exception m_failure;
 
         public WorkItemRunner() { }
 
@@ -29,6 +30,8 @@ namespace ToolBox
                 // so no worker can pulse before this wait starts.
                 if (0 < m_pendingItems) Monitor.Wait(this);
             }
+            // A work item's exception is raised here, on the caller's thread, once all have ended.
+            if (null != m_failure) throw m_failure;
         }
 
         #endregion Public methods
@@ -40,8 +43,14 @@ namespace ToolBox
         {
             WaitCallback wcb = (WaitCallback)state;
 
-            // An exception thrown here skips the decrement, so the caller keeps waiting.
-            wcb(null);
+            try
+            {
+                wcb(null);
+            }
+            catch (Exception exception)
+            {
+                m_failure = exception;
+            }
             lock (this)
             {
                 m_pendingItems--;
