@@ -199,6 +199,7 @@ namespace TextAnalysisTool.NET
                     // custom colour has been chosen.
                     this.m_colorsArray[(int)(m_customColorIndex)] = dlg.Color;
                 }
+                dlg.Dispose();
             }            
         }
 
@@ -282,7 +283,8 @@ namespace TextAnalysisTool.NET
                     {
                         // Background entries are drawn filled with their own colour, with the text
                         // in black or white depending on brightness.
-                        e.Graphics.FillRectangle(new SolidBrush(color), e.Bounds);
+                        m_brush.Color = color;
+                        e.Graphics.FillRectangle(m_brush, e.Bounds);
                         // Black text is used from brightness 0.5 upward; LightGray gives about
                         // 0.83 and so gets black text.
                         float brightness = GetColorBrightness(color);
@@ -294,7 +296,8 @@ namespace TextAnalysisTool.NET
                         // black fill.
                         if (color == Color.White)
                         {
-                            e.Graphics.FillRectangle(new SolidBrush(Color.Black), e.Bounds);
+                            m_brush.Color = Color.Black;
+                            e.Graphics.FillRectangle(m_brush, e.Bounds);
                         }
                         m_brush.Color = color;
                     }

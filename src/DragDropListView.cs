@@ -301,8 +301,8 @@ namespace TextAnalysisTool.NET
             // Drawn straight onto the screen, so it vanishes on the next paint unless WM_PAINT
             // redraws it.
             using (Graphics g = this.CreateGraphics())
+            using (Pen insertionLinePen = new Pen(SystemColors.ControlDarkDark, 2))
             {
-                Pen insertionLinePen = new Pen(SystemColors.ControlDarkDark, 2);
                 g.DrawLine(insertionLinePen, 0, y, x, y);
             }
         }

@@ -184,8 +184,9 @@ namespace TextAnalysisTool.NET
             this.m_encodingsGrid.MultiSelect = false;
             this.m_encodingsGrid.DataSource = new SortableBindingList<EncodingInfo>(Encoding.GetEncodings().ToList());
 
-            this.m_encodingsGrid.Click += new System.EventHandler(this.m_encodingsGrid_Click);
-            this.m_encodingsGrid.DoubleClick += new System.EventHandler(this.m_encodingsGrid_DoubleClick);
+            // Cell events leave out the column headers and the empty space below the rows.
+            this.m_encodingsGrid.CellClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_Click);
+            this.m_encodingsGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_DoubleClick);
             this.m_encodingsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             // 
             // m_encodingNameTextBox
@@ -244,8 +245,9 @@ namespace TextAnalysisTool.NET
             m_validateInput = true;
         }
 
-        void m_encodingsGrid_Click(object sender, EventArgs e)
+        void m_encodingsGrid_Click(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0) return;
             m_encodingRadio.Checked = true;
 
             DataGridView grid = sender as DataGridView;
@@ -259,8 +261,9 @@ namespace TextAnalysisTool.NET
             }
         }
 
-        void m_encodingsGrid_DoubleClick(object sender, EventArgs e)
+        void m_encodingsGrid_DoubleClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0) return;
             m_encodingRadio.Checked = true;
 
             DataGridView grid = sender as DataGridView;

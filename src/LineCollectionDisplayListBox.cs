@@ -186,6 +186,7 @@ namespace TextAnalysisTool.NET
 					this.MouseMove	-= LineCollectionDisplay_MouseMove;
 					this.MouseLeave	-= LineCollectionDisplay_MouseLeave;
 
+					m_toolTip.Dispose();
 					m_toolTip						= null;
 				}
 			}
@@ -710,9 +711,9 @@ namespace TextAnalysisTool.NET
 			if( -1 != index )
 			{
 				m_currentlySelectedLineNumber	= CurrentDisplayLines.LineNumbersInCollection[ index ];
-				// Keeps the external scrollbar on the selected row as the keyboard moves the
-				// selection.
-				m_scrollBar.Value							= index;
+				// Keeps the external scrollbar on the top row as the keyboard moves the selection
+				// and the view with it.
+				m_scrollBar.Value							= this.TopIndex;
 			}
 			base.OnSelectedIndexChanged( e );
 		}

@@ -1818,6 +1818,7 @@ namespace TextAnalysisTool.NET
                             Settings.PasteTextOverwrite = PasteTextOverwriteEnum.OverwriteNeverDontAsk;
                         }
                     }
+                    pasteDialog.Dispose();
                 }
 
                 // User clicked Cancel: cancel pasting.

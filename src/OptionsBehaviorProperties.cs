@@ -338,11 +338,10 @@ namespace TextAnalysisTool.NET
                 var i = 0;
                 try
                 {
-                    // Convert.ToInt32 throws OverflowException for strings outside the int range,
-                    // and that exception is not caught here.
+                    // Convert.ToInt32 throws OverflowException for strings outside the int range.
                     i = (int)Convert.ToInt32(value);
                 }
-                catch (FormatException exception)
+                catch (Exception exception) when (exception is FormatException || exception is OverflowException)
                 {
                     throw new FormatException(invalidValueMessage, exception);
                 }

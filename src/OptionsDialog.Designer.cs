@@ -272,6 +272,10 @@ namespace TextAnalysisTool.NET
                     if (Settings.ImportConfiguration(dialog.FileName, out optionsBehaviorProperties))
                     {
                         FillPropertyGrid(optionsBehaviorProperties);
+                        if (!ConfiguredOptions.Equals(m_lastAppliedOptions))
+                        {
+                            m_applyButton.Enabled = true;
+                        }
                     }
                 }
             }
