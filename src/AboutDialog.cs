@@ -23,7 +23,7 @@ namespace TextAnalysisTool.NET
             MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
-            Text = string.Format("About {0}", "TextAnalysisTool.NET");
+            Text = string.Format(Resource.AboutTitle, Resource.ApplicationName);
 
             var pictureBox = new PictureBox();
             pictureBox.Bounds = new Rectangle(16, 16, 32, 32);
@@ -32,7 +32,7 @@ namespace TextAnalysisTool.NET
             var productLabel = new Label();
             productLabel.Bounds = new Rectangle(64, 16, 146, 16);
             productLabel.TabIndex = 1;
-            productLabel.Text = "TextAnalysisTool.NET";
+            productLabel.Text = Resource.ApplicationName;
             var versionLabel = new Label();
             versionLabel.Bounds = new Rectangle(64, 40, 146, 16);
             versionLabel.TabIndex = 2;
@@ -45,7 +45,7 @@ namespace TextAnalysisTool.NET
             var okButton = new Button();
             okButton.Bounds = new Rectangle(66, 166, 77, 23);
             okButton.TabIndex = 4;
-            okButton.Text = "&OK";
+            okButton.Text = Resource.DialogOK;
             okButton.Click += new EventHandler(OK_Click);
             AcceptButton = okButton;
             // Both Enter and Escape go through the OK button, so every way of dismissing the

@@ -267,11 +267,11 @@ namespace TextAnalysisTool.NET
             {
                 // The custom slot is always labelled "[Custom]" whatever colour it currently
                 // holds.
-                text = m_haveIndeterminateColor ? "[multiple]" : "[Default]";
+                text = m_haveIndeterminateColor ? Resource.MultipleValuesComboboxText : Resource.ColorDefault;
             }
             else if (m_customColorIndex == index)
             {
-                text = "[Custom]";
+                text = Resource.ColorCustom;
             }
             else
             {
@@ -313,7 +313,7 @@ namespace TextAnalysisTool.NET
                 // shows as "[Default]".
                 if (color == Color.Empty)
                 {
-                    text = "[Default]";
+                    text = Resource.ColorDefault;
                     m_brush.Color = e.ForeColor;
                 }
             }

@@ -32,7 +32,7 @@ namespace TextAnalysisTool.NET
 
             Load += EncodingDialog_Load;
 
-            m_systemDefaultRadio.Text = string.Format("System Default ({0})", Encoding.Default.WebName);
+            m_systemDefaultRadio.Text = string.Format(Resource.EncodingDialogSystemDefault, Encoding.Default.WebName);
             m_encodingNameTextBox.TextChanged += EncodingNameTextBoxChanged;
 
             m_errorProvider = new ErrorProvider();
@@ -103,7 +103,7 @@ namespace TextAnalysisTool.NET
                 {
                     m_validInput = false;
 
-                    m_errorProvider.SetError(m_encodingNameTextBox, string.Format("The character encoding \"{0}\" is not present on this operating system. Some common encodings are \"UTF-8\", \"GB18030\", and \"Windows-1252\".", m_encodingNameTextBox.Text));
+                    m_errorProvider.SetError(m_encodingNameTextBox, string.Format(Resource.PreferencesDialogEncodingValidationError, m_encodingNameTextBox.Text));
                     m_errorProvider.SetIconAlignment(m_encodingNameTextBox, ErrorIconAlignment.MiddleRight);
                     m_errorProvider.SetIconPadding(m_encodingNameTextBox, 8);
                 }
@@ -169,7 +169,7 @@ namespace TextAnalysisTool.NET
             this.m_encodingRadio.Size = new System.Drawing.Size(101, 17);
             this.m_encodingRadio.TabIndex = 1;
             this.m_encodingRadio.TabStop = true;
-            this.m_encodingRadio.Text = "Other encoding:";
+            this.m_encodingRadio.Text = Resource.EncodingDialogOther;
             this.m_encodingRadio.UseVisualStyleBackColor = true;
             // 
             // m_encodingsGrid
@@ -205,7 +205,7 @@ namespace TextAnalysisTool.NET
             this.m_okButton.Name = "m_okButton";
             this.m_okButton.Size = new System.Drawing.Size(75, 23);
             this.m_okButton.TabIndex = 7;
-            this.m_okButton.Text = "&OK";
+            this.m_okButton.Text = Resource.DialogOK;
             this.m_okButton.UseVisualStyleBackColor = true;
             // 
             // m_cancelButton
@@ -215,7 +215,7 @@ namespace TextAnalysisTool.NET
             this.m_cancelButton.Name = "m_cancelButton";
             this.m_cancelButton.Size = new System.Drawing.Size(75, 23);
             this.m_cancelButton.TabIndex = 8;
-            this.m_cancelButton.Text = "Cancel";
+            this.m_cancelButton.Text = Resource.DialogCancel;
             this.m_cancelButton.UseVisualStyleBackColor = true;
             // 
             // EncodingDialog
@@ -228,7 +228,7 @@ namespace TextAnalysisTool.NET
             this.Controls.Add(this.m_encodingRadio);
             this.Controls.Add(this.m_systemDefaultRadio);
             this.Name = "EncodingDialog";
-            this.Text = "Select character encoding";
+            this.Text = Resource.EncodingDialogTitle;
             ((System.ComponentModel.ISupportInitialize)(this.m_encodingsGrid)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -65,11 +65,11 @@ namespace TextAnalysisTool.NET
         int m_columnWidthDifference = -1;
         void CreateColumns()
         {
-            Columns.Add("", 37);
-            Columns.Add("Modifiers", 60);
-            Columns.Add("Pattern", 595);
-            Columns.Add("Description", 200);
-            Columns.Add("Hits", 55);
+            Columns.Add(Resource.ColumnHeaderShortcut, 37);
+            Columns.Add(Resource.ColumnHeaderModifiers, 60);
+            Columns.Add(Resource.ColumnHeaderFilterPattern, 595);
+            Columns.Add(Resource.ColumnHeaderDescription, 200);
+            Columns.Add(Resource.ColumnHeaderHits, 55);
 
             if (Settings.RememberFilterColumnLayout)
             {
@@ -107,7 +107,7 @@ namespace TextAnalysisTool.NET
             for (int i = 0; i < Columns.Count; i++)
             {
                 var column = Columns[i];
-                if (string.Compare(column.Text, "Pattern") == 0)
+                if (string.Compare(column.Text, Resource.ColumnHeaderFilterPattern) == 0)
                 {
                     m_patternColumn = i;
                 }
@@ -160,14 +160,14 @@ namespace TextAnalysisTool.NET
             DrawColumnHeader += FilterCollectionDisplay_DrawColumnHeader;
             HideSelection = true;
             m_menuFindDialog = new FullyEnabledMenuItem(
-                @"&Find...",
+                Resource.ContextMenuFilterFindDialog,
                 null,
                 Find_Click)
             {
                 Tag = FilterFindAction.Load
             };
             m_menuFindPrev = new FullyEnabledMenuItem(
-                @"&Previous Match",
+                Resource.ContextMenuFilterFindPrevious,
                 null,
                 Find_Click,
                 Keys.Shift | Keys.F8)
@@ -175,7 +175,7 @@ namespace TextAnalysisTool.NET
                 Tag = FilterFindAction.Previous
             };
             m_menuFindNext = new FullyEnabledMenuItem(
-                @"Ne&xt Match",
+                Resource.ContextMenuFilterFindNext,
                 null, 
                 Find_Click,
                 Keys.F8)
@@ -183,27 +183,27 @@ namespace TextAnalysisTool.NET
                 Tag = FilterFindAction.Next
             };
             m_menuMoveUp = new FullyEnabledMenuItem(
-                @"Move &Up",
+                Resource.ContextMenuFilterMoveUp,
                 null,
                 Move_Click);
             m_menuMoveDown = new FullyEnabledMenuItem(
-                @"Move &Down",
+                Resource.ContextMenuFilterMoveDown,
                 null,
                 Move_Click);
             m_menuEdit = new FullyEnabledMenuItem(
-                @"&Edit...",
+                Resource.ContextMenuFilterEdit,
                 null,
                 Edit_Click);
             m_menuCopy= new FullyEnabledMenuItem(
-                @"&Copy",
+                Resource.ContextMenuFilterCopy,
                 null,
                 Copy_Click);
             m_menuPaste = new FullyEnabledMenuItem(
-                @"P&aste",
+                Resource.ContextMenuFilterPaste,
                 null,
                 Paste_Click);
             m_menuRemove = new FullyEnabledMenuItem(
-                @"&Remove",
+                Resource.ContextMenuFilterRemove,
                 null,
                 Remove_Click);
             ContextMenuStrip = new ContextMenuStrip();
@@ -222,7 +222,7 @@ namespace TextAnalysisTool.NET
                 m_menuCopy,
                 m_menuPaste,
                 new ToolStripSeparator(),
-                new FullyEnabledMenuItem(@"Add &New Filter...", null, Add_Click)});
+                new FullyEnabledMenuItem(Resource.ContextMenuFilterAdd, null, Add_Click)});
             ContextMenuStrip.Opening += Menu_Opening;   
         }
 
@@ -545,7 +545,7 @@ namespace TextAnalysisTool.NET
             }
             // Trim removes the leading space left when the filter is not excluding, e.g. " [Aa] T"
             // becomes "[Aa] T".
-            string modifiers = (f.Excluding ? "[!]" : string.Empty) + (f.CaseSensitive ? " [Aa]" : string.Empty) + " " + f.FilterType;
+            string modifiers = (f.Excluding ? Resource.FilterToStringExcluding : string.Empty) + (f.CaseSensitive ? " " + Resource.FilterToStringSensitive : string.Empty) + " " + f.FilterType;
             var modifiersSubItem = new ListViewItem.ListViewSubItem();
             modifiersSubItem.Text = modifiers.Trim();
             // Subitems are named so ItemChecked can find the hit count by name instead of by

@@ -173,7 +173,7 @@ namespace TextAnalysisTool.NET
             this.StartPosition = FormStartPosition.CenterParent;
 
             // assign the static strings
-            m_textLabelBase.Text = "&Text:";
+            m_textLabelBase.Text = Resource.FilterText;
             // TextChanged is hooked before the initial text is set, so assigning initialText also
             // revalidates. All base fields must already be assigned, because ValidateInput touches
             // the OK button and the error provider.
@@ -181,13 +181,13 @@ namespace TextAnalysisTool.NET
             // The shared history is copied into this combo only once, here. Entries added later by
             // another open dialog won't appear until a new dialog is created.
             m_textComboBase.Items.AddRange(previousTextEntries.ToArray());
-            m_caseSensitiveCheckBase.Text = "C&ase-sensitive [Aa]";
-            m_regularExpressionCheckBase.Text = "&Regular expression [R]";
+            m_caseSensitiveCheckBase.Text = Resource.FilterCaseSensitive + " " + Resource.FilterToStringSensitive;
+            m_regularExpressionCheckBase.Text = Resource.FilterRegularExpression + " " + Resource.FilterToStringRegularExpression;
             m_regularExpressionCheckBase.CheckedChanged += ValidateInput;
             m_regularExpressionCheckBase.MouseDown += RegularExpressionCheck_MouseDown;
-            m_okButtonBase.Text = "&OK";
+            m_okButtonBase.Text = Resource.DialogOK;
             m_okButtonBase.Click += OK_Click;
-            m_cancelButtonBase.Text = "Cancel";
+            m_cancelButtonBase.Text = Resource.DialogCancel;
             m_cancelButtonBase.Click += Cancel_Click;
             // Enter clicks OK through the form's accept button.
             this.AcceptButton = m_okButtonBase;
@@ -195,7 +195,7 @@ namespace TextAnalysisTool.NET
             this.CancelButton = m_cancelButtonBase;
             m_toolTipBase.SetToolTip(
                 m_regularExpressionCheckBase,
-                "Right-click this checkbox for help with regular expression syntax");
+                Resource.FilterRegularExpressionToolTip);
             // Set after the handler is attached, so a non-empty initial text is validated as it is
             // assigned.
             m_textComboBase.Text = initialText;
@@ -329,7 +329,7 @@ namespace TextAnalysisTool.NET
                 if (find.Length == 0)
                 {
                     m_validInput = false;
-                    validationError = "The text box must contain at least one character of text";
+                    validationError = Resource.FilterInvalidText;
                 }
                 else if (m_regularExpressionCheckBase.Checked)
                 {
@@ -402,12 +402,12 @@ namespace TextAnalysisTool.NET
                 try
                 {
                     // start a new process for this Internet site
-                    Process.Start("https://msdn.microsoft.com/en-us/library/hs600312.aspx");
+                    Process.Start(Resource.FilterRegularExpressionURL);
                 }
                 catch (Exception exception)
                 {
                     CTextAnalysisTool.ShowMessageBox(
-                        "Unable to display the web page: {0}.",
+                        Resource.FilterRegularExpressionURLError,
                         exception,
                         MessageBoxIcon.Hand);
                 }

@@ -73,9 +73,9 @@ namespace TextAnalysisTool.NET
             InitBaseUI(initialText);
 
             // assign the non-static strings
-            this.Text = "Find";
+            this.Text = Resource.FindTitle;
             // The ampersand makes Alt+V toggle the check box.
-            m_reverseCheck.Text = "Re&verse";
+            m_reverseCheck.Text = Resource.FindReverse;
 
             // The label and the check box row fill the two table columns, so their widths set the
             // minimum form width. The main table alone sets the height.

@@ -65,24 +65,24 @@ namespace TextAnalysisTool.NET
             StartPosition = FormStartPosition.CenterParent;
             
             // assign the non-static strings
-            this.Text = "Go To";
-            m_lineLabel.Text = "&Line number:";
+            this.Text = Resource.GoToTitle;
+            m_lineLabel.Text = Resource.GoToLine;
             m_lineText.TabIndex = 1;
             // This fires ValidateInput while m_maximumLineNumber is still 0, so that first result
             // is always invalid. The call after the maximum and message are set recomputes it.
             m_lineText.Text = currentLineNumber.ToString(
                 System.Globalization.CultureInfo.CurrentCulture);
             m_okButton.TabIndex = 2;
-            m_okButton.Text = "&OK";
+            m_okButton.Text = Resource.DialogOK;
             m_cancelButton.TabIndex = 3;
-            m_cancelButton.Text = "Cancel";
+            m_cancelButton.Text = Resource.DialogCancel;
 
             // local, non-static strings
             m_maximumLineNumber = maximumLineNumber;
             // Example: with a maximum of 250 this reads "Must specify a line number from 1 to
             // 250". A maximum below 1 makes every entry invalid.
             m_errorMessage = string.Format(
-                "Must specify a line number from 1 to {0}",
+                Resource.GoToInvalidLineNumber,
                 m_maximumLineNumber);
 
             // initialize the validity-of-input data

@@ -99,7 +99,7 @@ namespace TextAnalysisTool.NET
 			m_currentlySelectedLineNumber			= -1;
 
 			this.ContextMenuStrip							= new ContextMenuStrip();
-			this.ContextMenuStrip.Items.Add( new ToolStripLabel( "Toggle Marker" ) );
+			this.ContextMenuStrip.Items.Add( new ToolStripLabel( Resource.ToggleMarker ) );
 			for( int n=0; n<8; n++ )
 				this.ContextMenuStrip.Items.Add( MarkerMenu( n ) );
 			this.ContextMenuStrip.Opening					+= ContextMenuStrip_Opening;
@@ -176,7 +176,7 @@ namespace TextAnalysisTool.NET
 					this.MouseMove	+= LineCollectionDisplay_MouseMove;
 					this.MouseLeave	+= LineCollectionDisplay_MouseLeave;
 
-					m_toolTip						= new ToolTip() { ToolTipTitle="Matching Filters" };
+					m_toolTip						= new ToolTip() { ToolTipTitle=Resource.FilterToolTipHeader };
 				}
 			}
 			else
@@ -395,7 +395,7 @@ namespace TextAnalysisTool.NET
 
 			// Embedded NUL characters would cut the text short on the clipboard, so they are
 			// replaced.
-			return result.ToString().Replace("\0","�");
+			return result.ToString().Replace("\0",Resource.ReplacementCharacter);
 		}
 
 		public void OutputLinesToStream( System.IO.TextWriter writer )
@@ -559,11 +559,11 @@ namespace TextAnalysisTool.NET
 
 			if( m_maxWidthOfTextInCharacters < line.Length )
 			{
-				const string lineTooLongText = "[TextAnalysisTool.NET could not display the whole line. Filtering, copying, and searching are unaffected.]";
+				const string lineTooLongText = Resource.TruncatedLineMessage;
 				// The line is cut so that the prefix, the separator and the notice fit within
 				// m_maxWidthOfTextInCharacters. Subtracting the "{0} ... {1}" literal's length
 				// more than covers the 5 characters " ... " really adds.
-				line						= string.Format( "{0} ... {1}", line.Substring( 0, m_maxWidthOfTextInCharacters - lineTooLongText.Length - "{0} ... {1}".Length ), lineTooLongText );
+				line						= string.Format( Resource.TruncatedLineFormat, line.Substring( 0, m_maxWidthOfTextInCharacters - lineTooLongText.Length - Resource.TruncatedLineFormat.Length ), lineTooLongText );
 			}
 			TextRenderer.DrawText( e.Graphics, line, e.Font, dataRect, foreColor, backColor, TextFormatFlags.NoPrefix );
 
@@ -639,11 +639,11 @@ namespace TextAnalysisTool.NET
 						string letter = ( num < 26 ) ? ( (char)( 'a' + num ) ).ToString() : num.ToString();
 						if( string.IsNullOrEmpty( f.Description ) )
 						{
-							result.Add( string.Format( "Unnamed filter ({0})", letter ) );
+							result.Add( string.Format( Resource.UnnamedFilterLineTooltip, letter ) );
 						}
 						else
 						{
-							result.Add( string.Format( "{0} ({1})", f.Description, letter ) );
+							result.Add( string.Format( Resource.NamedFilterLineTooltip, f.Description, letter ) );
 						}
 					}
 					num++;

@@ -103,7 +103,7 @@ namespace TextAnalysisTool.NET
             }
 
             MinimumSize = new Size(200, 200);
-            Text = "TextAnalysisTool.NET";
+            Text = Resource.ApplicationName;
             Icon = Resource.ApplicationIcon;
             AllowDrop = true;
 
@@ -113,37 +113,37 @@ namespace TextAnalysisTool.NET
             // Prepare the File menu
 
             FullyEnabledMenuItem fileOpen = new FullyEnabledMenuItem(
-                "&Open...", null, FileOpen_Click,
+                Resource.MenuFileOpen, null, FileOpen_Click,
                 Keys.Control | Keys.O);
 
             m_menuFileReload = new FullyEnabledMenuItem(
-                "&Reload", null, FileReload_Click,
+                Resource.MenuFileReload, null, FileReload_Click,
                 Keys.F5);
 
             m_menuFileSaveCurrentLines = new FullyEnabledMenuItem(
-                "&Save Current Lines...", null, FileSaveCurrentLines_Click,
+                Resource.MenuFileSaveCurrentLines, null, FileSaveCurrentLines_Click,
                 Keys.Control | Keys.S);
 
             FullyEnabledMenuItem fileLoadFilters = new FullyEnabledMenuItem(
-                "&Load Filters...", null, FileLoadFilters_Click);
+                Resource.MenuFileLoadFilters, null, FileLoadFilters_Click);
 
             m_menuFileSaveFilters = new FullyEnabledMenuItem(
-                "Sa&ve Filters", null, FileSaveFilters_Click);
+                Resource.MenuFileSaveFilters, null, FileSaveFilters_Click);
 
             FullyEnabledMenuItem fileSaveFiltersAs = new FullyEnabledMenuItem(
-                "S&ave Filters As...", null, FileSaveFiltersAs_Click);
+                Resource.MenuFileSaveFiltersAs, null, FileSaveFiltersAs_Click);
 
             FullyEnabledMenuItem fileAppendFilters = new FullyEnabledMenuItem(
-                "A&ppend to Existing Filters...", null, FileAppendFilters_Click);
+                Resource.MenuFileAppendFilters, null, FileAppendFilters_Click);
 
-            m_menuFileRecentFiles = new FullyEnabledMenuItem("Recent &Files");
+            m_menuFileRecentFiles = new FullyEnabledMenuItem(Resource.MenuFileRecentFiles);
 
-            m_menuFileRecentFilters = new FullyEnabledMenuItem("Recent F&ilter Files");
+            m_menuFileRecentFilters = new FullyEnabledMenuItem(Resource.MenuFileRecentFilters);
 
             FullyEnabledMenuItem fileExit = new FullyEnabledMenuItem(
-                "E&xit", null, FileExit_Click);
+                Resource.MenuFileExit, null, FileExit_Click);
 
-            m_menuFile = new FullyEnabledMenuItem("&File");
+            m_menuFile = new FullyEnabledMenuItem(Resource.MenuFile);
             m_menuFile.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -168,7 +168,7 @@ namespace TextAnalysisTool.NET
 
             EventHandler copyClickEvent = new EventHandler(EditCopy_Click);
             m_menuEditCopy = new FullyEnabledMenuItem(
-                "&Copy", null, copyClickEvent,
+                Resource.MenuEditCopy, null, copyClickEvent,
                 Keys.Control | Keys.C);
             // A hidden second item lets a second shortcut share the Copy handler, which a single
             // item cannot do. The key flags OR together into one key code: 0x20|0x08|0x04|0x01 =
@@ -182,7 +182,7 @@ namespace TextAnalysisTool.NET
 
             EventHandler pasteClickEvent = new EventHandler(EditPaste_Click);
             m_menuEditPaste = new FullyEnabledMenuItem(
-                "&Paste", null, pasteClickEvent,
+                Resource.MenuEditPaste, null, pasteClickEvent,
                 Keys.Control | Keys.V);
             // This is the Shift variant of the same combined key code, routed to the Paste
             // handler.
@@ -194,17 +194,17 @@ namespace TextAnalysisTool.NET
             // Copy Filters and Paste Filters share the Copy and Paste handlers. Those handlers
             // decide by focus and clipboard content, not by which item was clicked.
             m_menuEditCopyFilters = new FullyEnabledMenuItem(
-                "Copy F&ilters", null, copyClickEvent);
+                Resource.MenuEditCopyFilters, null, copyClickEvent);
 
             m_menuEditPasteFilters = new FullyEnabledMenuItem(
-                "Paste Fi&lters", null, pasteClickEvent);
+                Resource.MenuEditPasteFilters, null, pasteClickEvent);
 
             m_menuEditSelectAll = new FullyEnabledMenuItem(
-                "Select &All", null, EditSelectAll_Click,
+                Resource.MenuEditSelectAll, null, EditSelectAll_Click,
                 Keys.Control | Keys.A);
 
             m_menuEditFind = new FullyEnabledMenuItem(
-                "&Find...", null, EditFind_Click,
+                Resource.MenuEditFind, null, EditFind_Click,
                 Keys.Control | Keys.F);
 
             // This hidden item reuses EditFind_Click. The handler tells it apart only by reference
@@ -215,21 +215,21 @@ namespace TextAnalysisTool.NET
             m_menuEditFindReverse.Visible = false;
 
             m_menuEditFindPrevious = new FullyEnabledMenuItem(
-                "Find P&revious", null, EditFindPrevious_Click,
+                Resource.MenuEditFindPrevious, null, EditFindPrevious_Click,
                 Keys.F2);
 
             m_menuEditFindNext = new FullyEnabledMenuItem(
-                "Find &Next", null, EditFindNext_Click,
+                Resource.MenuEditFindNext, null, EditFindNext_Click,
                 Keys.F3);
 
             m_menuEditGoTo = new FullyEnabledMenuItem(
-                "&Go To...", null, EditGoTo_Click,
+                Resource.MenuEditGoTo, null, EditGoTo_Click,
                 Keys.Control | Keys.G);
 
             m_menuEditPreferences = new FullyEnabledMenuItem(
-                "Pr&eferences...", null, EditPreferences_Click);
+                Resource.MenuEditPreferences, null, EditPreferences_Click);
 
-            m_menuEdit = new FullyEnabledMenuItem("&Edit");
+            m_menuEdit = new FullyEnabledMenuItem(Resource.MenuEdit);
             m_menuEdit.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -258,30 +258,30 @@ namespace TextAnalysisTool.NET
             // Prepare the View menu
 
             m_menuViewShowOnlyFilteredLines = new FullyEnabledMenuItem(
-                "S&how Only Filtered Lines", null, new EventHandler(ViewShowOnlyFilteredLines_Click),
+                Resource.MenuViewShowOnlyFilteredLines, null, new EventHandler(ViewShowOnlyFilteredLines_Click),
                 Keys.Control | Keys.H);
 
             m_menuViewShowLineNumbers = new FullyEnabledMenuItem(
-                "Show &Line Numbers", null, ViewShowLineNumbers_Click);
+                Resource.MenuViewShowLineNumbers, null, ViewShowLineNumbers_Click);
 
             m_menuViewShowFilterToolTip = new FullyEnabledMenuItem(
-                "Show Filt&er Tool Tip", null, ViewShowFilterToolTip_Click);
+                Resource.MenuViewShowFilterToolTip, null, ViewShowFilterToolTip_Click);
 
             m_menuViewMarkersAlways = new FullyEnabledMenuItem(
-                "&Always", null, ViewShowMarkers_Click);
+                Resource.MenuViewShowMarkersAlways, null, ViewShowMarkers_Click);
             // The Tag carries the ShowMarkersState that ViewShowMarkers_Click applies and that
             // Menu_Opening compares against Settings to set the check marks.
             m_menuViewMarkersAlways.Tag = ShowMarkersState.Always;
 
             m_menuViewMarkersNever = new FullyEnabledMenuItem(
-                "&Never", null, ViewShowMarkers_Click);
+                Resource.MenuViewShowMarkersNever, null, ViewShowMarkers_Click);
             m_menuViewMarkersNever.Tag = ShowMarkersState.Never;
 
             m_menuViewMarkersWhenInUse = new FullyEnabledMenuItem(
-                "&Only When In Use", null, ViewShowMarkers_Click);
+                Resource.MenuViewShowMarkersWhenInUse, null, ViewShowMarkers_Click);
             m_menuViewMarkersWhenInUse.Tag = ShowMarkersState.WhenInUse;
 
-            m_menuViewShowMarkers = new FullyEnabledMenuItem("Show &Markers");
+            m_menuViewShowMarkers = new FullyEnabledMenuItem(Resource.MenuViewShowMarkers);
             m_menuViewShowMarkers.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -291,48 +291,48 @@ namespace TextAnalysisTool.NET
                 });
 
             m_menuViewZoomIn = new FullyEnabledMenuItem(
-                "Zoom &In", null, ViewZoomIn_Click);
+                Resource.MenuViewZoomIn, null, ViewZoomIn_Click);
             // Zoom in and out get only display text, with no ShortcutKeys. Any real key handling
             // for them has to happen elsewhere, for example in the list box.
             m_menuViewZoomIn.ShortcutKeyDisplayString = "Ctrl++";
 
             m_menuViewZoomOut = new FullyEnabledMenuItem(
-                "Zoom &Out", null, ViewZoomOut_Click);
+                Resource.MenuViewZoomOut, null, ViewZoomOut_Click);
             m_menuViewZoomOut.ShortcutKeyDisplayString = "Ctrl+-";
 
             m_menuViewZoomReset = new FullyEnabledMenuItem(
-                "&Reset Zoom", null, ViewZoomReset_Click,
+                Resource.MenuViewZoomReset, null, ViewZoomReset_Click,
                 Keys.Control | Keys.Space | Keys.ShiftKey);
 
             // Each arrow key code is built from flags. Here 0x20|0x04|0x01 = 0x25 matches the
             // "Ctrl+Left" display string, and Right, Up and Down add up to 0x27, 0x26 and 0x28.
             m_menuViewFilterListLeft = new FullyEnabledMenuItem(
-                "Left", null, ViewFilterList_Click,
+                Resource.Left, null, ViewFilterList_Click,
                 Keys.Control | Keys.Space | Keys.MButton | Keys.LButton);
             // The Tag holds the DockStyle that ViewFilterList_Click applies and that Menu_Opening
             // compares with Settings.FilterListLocation.
             m_menuViewFilterListLeft.Tag = DockStyle.Left;
-            m_menuViewFilterListLeft.ShortcutKeyDisplayString = "Ctrl+Left";
+            m_menuViewFilterListLeft.ShortcutKeyDisplayString = Resource.CtrlLeft;
 
             m_menuViewFilterListRight = new FullyEnabledMenuItem(
-                "Right", null, ViewFilterList_Click,
+                Resource.Right, null, ViewFilterList_Click,
                 Keys.Control | Keys.Space | Keys.MButton | Keys.RButton | Keys.LButton);
             m_menuViewFilterListRight.Tag = DockStyle.Right;
-            m_menuViewFilterListRight.ShortcutKeyDisplayString = "Ctrl+Right";
+            m_menuViewFilterListRight.ShortcutKeyDisplayString = Resource.CtrlRight;
 
             m_menuViewFilterListTop = new FullyEnabledMenuItem(
-                "Top", null, ViewFilterList_Click,
+                Resource.Top, null, ViewFilterList_Click,
                 Keys.Control | Keys.Space | Keys.MButton | Keys.RButton);
             m_menuViewFilterListTop.Tag = DockStyle.Top;
-            m_menuViewFilterListTop.ShortcutKeyDisplayString = "Ctrl+Up";
+            m_menuViewFilterListTop.ShortcutKeyDisplayString = Resource.CtrlUp;
 
             m_menuViewFilterListBottom = new FullyEnabledMenuItem(
-                "Bottom", null, ViewFilterList_Click,
+                Resource.Bottom, null, ViewFilterList_Click,
                 Keys.Control | Keys.Space | Keys.Back);
             m_menuViewFilterListBottom.Tag = DockStyle.Bottom;
-            m_menuViewFilterListBottom.ShortcutKeyDisplayString = "Ctrl+Down";
+            m_menuViewFilterListBottom.ShortcutKeyDisplayString = Resource.CtrlDown;
 
-            m_menuViewFilterListLocation = new FullyEnabledMenuItem("&Filter List Location");
+            m_menuViewFilterListLocation = new FullyEnabledMenuItem(Resource.MenuViewFilterListLocation);
             m_menuViewFilterListLocation.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -343,23 +343,23 @@ namespace TextAnalysisTool.NET
                 });
             m_menuViewFilterListLocation.DropDownOpening += new EventHandler(Menu_Opening);
 
-            m_menuViewEncoding = new FullyEnabledMenuItem("E&ncoding");
+            m_menuViewEncoding = new FullyEnabledMenuItem(Resource.MenuViewEncoding);
             // The handler is attached before the items are added, but it only runs when the
             // drop-down opens, so the order does not matter.
             m_menuViewEncoding.DropDownOpening += new EventHandler(Menu_Opening);
             m_menuViewEncoding.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
-                    new FullyEnabledMenuItem("System &Default", null, ViewSetEncoding_Click) { Tag = "" },
+                    new FullyEnabledMenuItem(Resource.MenuViewEncodingSystemDefault, null, ViewSetEncoding_Click) { Tag = "" },
                     new ToolStripSeparator(),
-                    new FullyEnabledMenuItem("&Windows 1252", null, ViewSetEncoding_Click) { Tag = "Windows-1252" },
-                    new FullyEnabledMenuItem("&GB18030", null, ViewSetEncoding_Click) { Tag = "GB18030" },                    
-                    new FullyEnabledMenuItem("UTF-&8", null, ViewSetEncoding_Click) { Tag = "utf-8" },                    
+                    new FullyEnabledMenuItem(Resource.MenuViewEncoding1252, null, ViewSetEncoding_Click) { Tag = "Windows-1252" },
+                    new FullyEnabledMenuItem(Resource.MenuViewEncodingGB18030, null, ViewSetEncoding_Click) { Tag = "GB18030" },                    
+                    new FullyEnabledMenuItem(Resource.MenuViewEncodingUtf8, null, ViewSetEncoding_Click) { Tag = "utf-8" },                    
                     new ToolStripSeparator(),
-                    new FullyEnabledMenuItem("&More encodings...", null, ViewSetEncodingDialog_Click),
+                    new FullyEnabledMenuItem(Resource.MenuViewEncodingMoreEncodings, null, ViewSetEncodingDialog_Click),
                 });
 
-            m_menuView = new FullyEnabledMenuItem("&View");
+            m_menuView = new FullyEnabledMenuItem(Resource.MenuView);
             m_menuView.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -381,33 +381,33 @@ namespace TextAnalysisTool.NET
             // Prepare the Filter menu
 
             FullyEnabledMenuItem filterAddFilter = new FullyEnabledMenuItem(
-                "Add &New Filter...", null, FilterAddFilter_Click,
+                Resource.MenuFilterAddFilter, null, FilterAddFilter_Click,
                 Keys.Control | Keys.N);
 
             m_menuFilterEditFilter = new FullyEnabledMenuItem(
-                "&Edit Selected Filter(s)...", null, FilterEditFilter_Click);
+                Resource.MenuFilterEditFilter, null, FilterEditFilter_Click);
 
             m_menuFilterRemoveFilter = new FullyEnabledMenuItem(
-                "&Remove Selected Filter", null, FilterRemoveFilter_Click);
+                Resource.MenuFilterRemoveFilter, null, FilterRemoveFilter_Click);
 
             m_menuFilterMatchPrev = new FullyEnabledMenuItem(
-                "&Previous Match", null, FilterMatchPrev_Click,
+                Resource.MenuFilterMatchPrev, null, FilterMatchPrev_Click,
                 Keys.Shift | Keys.F8);
 
             m_menuFilterMatchNext = new FullyEnabledMenuItem(
-                "Ne&xt Match", null, FilterMatchNext_Click,
+                Resource.MenuFilterMatchNext, null, FilterMatchNext_Click,
                 Keys.F8);
 
             m_menuFilterEnableAllFilters = new FullyEnabledMenuItem(
-                "E&nable All Filters", null, FilterEnableAllFilters_Click);
+                Resource.MenuFilterEnableAllFilters, null, FilterEnableAllFilters_Click);
 
             m_menuFilterDisableAllFilters = new FullyEnabledMenuItem(
-                "&Disable All Filters", null, FilterDisableAllFilters_Click);
+                Resource.MenuFilterDisableAllFilters, null, FilterDisableAllFilters_Click);
 
             m_menuFilterRemoveAllFilters = new FullyEnabledMenuItem(
-                "Remove A&ll Filters", null, FilterRemoveAllFilters_Click);
+                Resource.MenuFilterRemoveAllFilters, null, FilterRemoveAllFilters_Click);
 
-            m_menuFilter = new FullyEnabledMenuItem("Fi&lters");
+            m_menuFilter = new FullyEnabledMenuItem(Resource.MenuFilter);
             m_menuFilter.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -429,16 +429,16 @@ namespace TextAnalysisTool.NET
             // Prepare the Help menu
 
             FullyEnabledMenuItem helpDocumentation = new FullyEnabledMenuItem(
-                "&Documentation", null, HelpDocumentation_Click,
+                Resource.MenuHelpDocumentation, null, HelpDocumentation_Click,
                 Keys.F1);
 
             FullyEnabledMenuItem helpPlugins = new FullyEnabledMenuItem(
-                "Installed &plug-ins", null, HelpPlugins_Click);
+                Resource.MenuHelpPlugins, null, HelpPlugins_Click);
 
             FullyEnabledMenuItem helpAbout = new FullyEnabledMenuItem(
-                "&About", null, HelpAbout_Click);
+                Resource.MenuHelpAbout, null, HelpAbout_Click);
 
-            FullyEnabledMenuItem helpHelp = new FullyEnabledMenuItem("&Help");
+            FullyEnabledMenuItem helpHelp = new FullyEnabledMenuItem(Resource.MenuHelp);
             helpHelp.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
@@ -515,8 +515,8 @@ namespace TextAnalysisTool.NET
             // With Spring set, the message label takes up all spare width, so the fixed-width
             // labels stay right-aligned.
             m_statusMessage.Spring = true;
-            m_statusMessage.Text = "[No file loaded]";
-            m_statusMessage.ToolTipText = "[No file loaded]";
+            m_statusMessage.Text = Resource.StatusNoFileLoaded;
+            m_statusMessage.ToolTipText = Resource.StatusNoFileLoaded;
             m_statusStrip.Items.Add(m_statusMessage);
 
             // This label is created but not added here. It is inserted at index 1 only while "show
@@ -539,7 +539,7 @@ namespace TextAnalysisTool.NET
             m_statusSelection.TextAlign = ContentAlignment.MiddleLeft;
             m_statusSelection.Alignment = ToolStripItemAlignment.Left;
             m_statusSelection.Size = new Size((int)(100 * scale), m_statusSelection.Height);
-            m_statusSelection.ToolTipText = "Selected Lines";
+            m_statusSelection.ToolTipText = Resource.StatusSelectedLinesToolTip;
             m_statusStrip.Items.Add(m_statusSelection);
 
             m_statusLines = new ToolStripStatusLabel();
@@ -547,14 +547,14 @@ namespace TextAnalysisTool.NET
             m_statusLines.AutoSize = false;
             m_statusLines.TextAlign = ContentAlignment.MiddleLeft;
             m_statusLines.Size = new Size((int)(100 * scale), m_statusLines.Height);
-            m_statusLines.ToolTipText = "Filtered Lines";
+            m_statusLines.ToolTipText = Resource.StatusFilteredLinesToolTip;
             m_statusStrip.Items.Add(m_statusLines);
 
             m_statusTotal = new ToolStripStatusLabel();
             m_statusTotal.AutoSize = false;
             m_statusTotal.TextAlign = ContentAlignment.MiddleLeft;
             m_statusTotal.Size = new Size((int)(100 * scale), m_statusTotal.Height);
-            m_statusTotal.ToolTipText = "Total Lines";
+            m_statusTotal.ToolTipText = Resource.StatusTotalLinesToolTip;
             m_statusStrip.Items.Add(m_statusTotal);
 
             m_statusZoom = new ToolStripStatusLabel();
@@ -563,10 +563,10 @@ namespace TextAnalysisTool.NET
             m_statusZoom.AutoSize = false;
             m_statusZoom.TextAlign = ContentAlignment.MiddleCenter;
             m_statusZoom.Size = new Size((int)(50 * scale), m_statusZoom.Height);
-            m_statusZoom.ToolTipText = "Zoom Level";
+            m_statusZoom.ToolTipText = Resource.StatusZoomLevelToolTip;
             // The format "0 \\%" prints the number followed by a literal percent sign. The
             // backslash keeps '%' from multiplying the value by 100.
-            m_statusZoom.Text = m_lineCollectionDisplay.ListBox.ZoomPercent.ToString("0 \\%");
+            m_statusZoom.Text = m_lineCollectionDisplay.ListBox.ZoomPercent.ToString(Resource.StatusZoomLevelNumberFormat);
             m_statusStrip.Items.Add(m_statusZoom);
 
 
@@ -610,7 +610,7 @@ namespace TextAnalysisTool.NET
         /// </summary>
         public void CreatePluginSettingsMenu(ArrayList plugins)
         {
-            FullyEnabledMenuItem pluginSettingsMenu = new FullyEnabledMenuItem("Plug-in &Settings");
+            FullyEnabledMenuItem pluginSettingsMenu = new FullyEnabledMenuItem(Resource.MenuEditPluginSettings);
 
             foreach (PluginWrapper plugin in plugins)
             {
@@ -646,7 +646,7 @@ namespace TextAnalysisTool.NET
         private DialogResult PromptToSaveFilters()
         {
             return CTextAnalysisTool.ShowMessageBox(
-                string.Format("There are changes to the filter list that have not been saved.\n\nDo you want to save the filters?", "TextAnalysisTool.NET"),
+                string.Format(Resource.CloseConfirmation, Resource.ApplicationName),
                 MessageBoxIcon.Warning,
                 MessageBoxButtons.YesNoCancel);
         }
@@ -734,7 +734,7 @@ namespace TextAnalysisTool.NET
 
         private void m_lineCollectionDisplay_ZoomLevelChanged(object sender, LineCollectionDisplayListBox.ZoomLevelEventArgs e)
         {
-            m_statusZoom.Text = e.ZoomLevel.ToString("0 \\%");
+            m_statusZoom.Text = e.ZoomLevel.ToString(Resource.StatusZoomLevelNumberFormat);
         }
 
         private void m_lineCollectionDisplay_SelectedIndexChanged(object sender, EventArgs e)
@@ -761,19 +761,19 @@ namespace TextAnalysisTool.NET
         public void SetStatusSelection()
         {
             m_statusSelection.Text = string.Format(
-                CultureInfo.CurrentCulture, " {0}: {1} ", "Sel", m_textAnalysisTool.NumberLinesSelected);
+                CultureInfo.CurrentCulture, " {0}: {1} ", Resource.StatusSelectedLinesAbbreviation, m_textAnalysisTool.NumberLinesSelected);
         }
 
         public void SetStatusFilteredLines()
         {
             m_statusLines.Text = string.Format(
-                CultureInfo.CurrentCulture, " {0}: {1} ", "Fil", m_textAnalysisTool.NumberLinesFiltered);
+                CultureInfo.CurrentCulture, " {0}: {1} ", Resource.StatusFilteredLinesAbbreviation, m_textAnalysisTool.NumberLinesFiltered);
         }
 
         public void SetStatusTotalLines()
         {
             m_statusTotal.Text = string.Format(
-                CultureInfo.CurrentCulture, " {0}: {1} ", "Total", m_textAnalysisTool.NumberLinesLoaded);
+                CultureInfo.CurrentCulture, " {0}: {1} ", Resource.StatusTotalLinesAbbreviation, m_textAnalysisTool.NumberLinesLoaded);
         }
 
         /// <summary>
@@ -787,7 +787,7 @@ namespace TextAnalysisTool.NET
             {
                 int numFilters = 0;
                 StringBuilder sb = new StringBuilder();
-                sb.Append("Text Files (*.txt;*.log)|*.txt;*.log|");
+                sb.Append(Resource.FileOpenSaveFilterBegin);
                 ++numFilters;
 
                 foreach(PluginWrapper plugin in m_textAnalysisTool.Plugins)
@@ -803,7 +803,7 @@ namespace TextAnalysisTool.NET
                     }
                 }
 
-                sb.Append("All Files (*)|*");
+                sb.Append(Resource.FileOpenSaveFilterEnd);
                 ++numFilters;
 
                 fileOpenDialog.Filter = sb.ToString();
@@ -833,7 +833,7 @@ namespace TextAnalysisTool.NET
         {
             using(SaveFileDialog fileSaveCurrentLinesDialog = new SaveFileDialog())
             {
-                fileSaveCurrentLinesDialog.Filter = "Text Files (*.txt;*.log)|*.txt;*.log|All Files (*)|*";
+                fileSaveCurrentLinesDialog.Filter = Resource.FileOpenSaveFilterBegin + Resource.FileOpenSaveFilterEnd;
                 fileSaveCurrentLinesDialog.FilterIndex = m_fileSaveCurrentLinesFilterIndex;
                 fileSaveCurrentLinesDialog.InitialDirectory = Settings.LastFileDirectory;
                 if(DialogResult.OK == fileSaveCurrentLinesDialog.ShowDialog(this))
@@ -861,7 +861,7 @@ namespace TextAnalysisTool.NET
         {
             using(SaveFileDialog fileSaveFilterDialog = new SaveFileDialog())
             {
-                fileSaveFilterDialog.Filter = "Filter Files (*.tat)|*.tat|All Files (*)|*";
+                fileSaveFilterDialog.Filter = Resource.FilterLoadSaveFilter;
                 fileSaveFilterDialog.FilterIndex = m_fileSaveFiltersFilterIndex;
                 fileSaveFilterDialog.InitialDirectory = Settings.LastFilterDirectory;
                 // The current filter file name is used as the default, so Save As starts from the
@@ -912,7 +912,7 @@ namespace TextAnalysisTool.NET
         {
             using (OpenFileDialog fileLoadFiltersDialog = new OpenFileDialog())
             {
-                fileLoadFiltersDialog.Filter = "Filter Files (*.tat)|*.tat|All Files (*)|*";
+                fileLoadFiltersDialog.Filter = Resource.FilterLoadSaveFilter;
                 fileLoadFiltersDialog.FilterIndex = m_fileLoadFiltersFilterIndex;
                 fileLoadFiltersDialog.InitialDirectory = Settings.LastFilterDirectory;
 
@@ -1230,11 +1230,7 @@ namespace TextAnalysisTool.NET
             // warn the user about clearing data before proceeding
             if (!m_textAnalysisTool.LinesLoaded && !m_textAnalysisTool.FiltersPresent ||
                 DialogResult.OK == CTextAnalysisTool.ShowMessageBox(
-                    string.Format("{0} is about to replace the current lines and filters" +
-                                  " with lines from its documentation file and a few sample filters.\n\n" +
-                                  "(To preserve your current data: cancel this operation," +
-                                  " open a new {0} window, and view the documentation file in that window.)",
-                                  "TextAnalysisTool.NET"),
+                    string.Format(Resource.HelpDocumentationConfirm, Resource.ApplicationName),
                     MessageBoxIcon.Question,
                     MessageBoxButtons.OKCancel))
             {
@@ -1271,11 +1267,11 @@ namespace TextAnalysisTool.NET
             // is the same condition that keeps them out of the Open dialog filter.
             if (0 == m_textAnalysisTool.Plugins.Count)
             {
-                pluginString = "There are no plug-ins installed.\n\n(Please see the documentation for information about how to install plug-ins.)"; 
+                pluginString = Resource.PluginsInstalledNone; 
             }
             else
             {
-                pluginString = "The following plug-ins are installed:\n";
+                pluginString = Resource.PluginsInstalledHeader;
 
                 int count = 1;
                 foreach (PluginWrapper plugin in m_textAnalysisTool.Plugins)
@@ -1286,14 +1282,14 @@ namespace TextAnalysisTool.NET
                     if ((null != typeDescription) && (null != typePattern))
                     {
                         pluginString += string.Format(
-                            "{0}) {1}: {2} ({3})  [{4}, {5}]\n",
+                            Resource.PluginsInstalledEntry,
                             count,
                             plugin.Name, typeDescription, typePattern,
                             plugin.AssemblyLocation, plugin.AssemblyVersion);
                     }
                     else
                     {
-                        pluginString += string.Format("{0}) {1}: [Disabled]\n", count, plugin.Name);
+                        pluginString += string.Format(Resource.PluginsInstalledEntryDisabled, count, plugin.Name);
                     }
 
                     ++count;
@@ -1697,7 +1693,7 @@ namespace TextAnalysisTool.NET
                 Settings.RecentFiles,
                 new EventHandler(FileMenuRecentFiles_Click),
                 new EventHandler(FileMenuRecentFilesClear_Click),
-                "&Clear Recent Files List");
+                Resource.MenuFileRecentFilesClear);
         }
 
         public void UpdateRecentFilterFilesMenus()
@@ -1707,7 +1703,7 @@ namespace TextAnalysisTool.NET
                 Settings.RecentFilterFiles,
                 new EventHandler(FileMenuRecentFilters_Click),
                 new EventHandler(FileMenuRecentFiltersClear_Click),
-                "&Clear Recent Filter Files List");
+                Resource.MenuFileRecentFiltersClear);
         }
 
         /// <summary>

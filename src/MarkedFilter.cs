@@ -91,7 +91,7 @@ namespace TextAnalysisTool.NET
         {
             get
             {
-                return "[#]";
+                return Resource.FilterToStringMarkedFormatString;
             }
         }
 

@@ -121,9 +121,9 @@ namespace TextAnalysisTool.NET
             {
                 // "[R]" marks a regex filter in the UI. Plain-text filters show no tag.
                 if (m_regEx != null)
-                    return "[R]";
+                    return Resource.FilterToStringRegularExpression;
                 else
-                    return "";
+                    return Resource.FilterToStringMatches;
             }
         }
 

@@ -26,140 +26,140 @@ namespace TextAnalysisTool.NET
             FilterColumnLayout = String.Empty;
         }
 
-        [Category("Behavior")]
-        [DisplayName("Max Number of Recent Items")]
-        [Description("Maximum number of recent files or recent filter files displayed in the corresponding File menus.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorMaxNumberOfRecentItemsName)]
+        [Description(Resource.OptionsBehaviorMaxNumberOfRecentItemsDescription)]
         [DefaultValue(5)]
         [TypeConverter(typeof(MaxNumberOfRecentItemsTypeConverter))]
         public int MaxNumberOfRecentItems { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("File Name Display Style")]
-        [Description("How to display the file name in the title bar.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorFileNameDisplayStyleName)]
+        [Description(Resource.OptionsBehaviorFileNameDisplayStyleDescription)]
         [DefaultValue(FileNameDisplayStyle.FileNameOnly)]
         public FileNameDisplayStyle FileNameDisplayStyle { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("File Name Display Length")]
-        [Description("Length of the file name to display in the title bar. Only used for styles RetainPathEnd and RetainPathRootAndEnd.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorFileNameDisplayLengthName)]
+        [Description(Resource.OptionsBehaviorFileNameDisplayLengthDescription)]
         [DefaultValue(0)]
         [TypeConverter(typeof(FileNameDisplayLengthTypeConverter))]
         public int FileNameDisplayLength { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Beep on Search End")]
-        [Description("If set to true, will play a beep when the search wraps around the document.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorBeepOnSearchEndName)]
+        [Description(Resource.OptionsBehaviorBeepOnSearchEndDescription)]
         [DefaultValue(true)]
         public bool BeepOnSearchEnd { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Overwrite Text on Paste")]
-        [Description("Indicates whether attempts to paste text into the tool will always replace the current text, leave it alone, or ask the user.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorPasteTextOverwriteName)]
+        [Description(Resource.OptionsBehaviorPasteTextOverwriteDescription)]
         [DefaultValue(PasteTextOverwriteEnum.AlwaysAsk)]
         public PasteTextOverwriteEnum PasteTextOverwrite { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Show Line Numbers")]
-        [Description("Indicates whether or not to show line numbers.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorShowLineNumbersName)]
+        [Description(Resource.OptionsBehaviorShowLineNumbersDescription)]
         [DefaultValue(true)]
         public bool ShowLineNumbers { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Show Filter Tool Tip")]
-        [Description("Show a tool tip with the filters that match the line the pointer is over.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorShowFilterToolTipName)]
+        [Description(Resource.OptionsBehaviorShowFilterToolTipDescription)]
         [DefaultValue(true)]
         public bool ShowFilterToolTip { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Copy Line Numbers")]
-        [Description("Indicates when to include line numbers when copying text to the clipboard.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorCopyLineNumbersName)]
+        [Description(Resource.OptionsBehaviorCopyLineNumbersDescription)]
         [DefaultValue(CopyLineNumbersState.WhenVisible)]
         public CopyLineNumbersState CopyLineNumbers { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Show Markers Column")]
-        [Description("Indicates when to show the markers column next to the lines of text.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorShowMarkersColumnName)]
+        [Description(Resource.OptionsBehaviorShowMarkersColumnDescription)]
         [DefaultValue(ShowMarkersState.WhenInUse)]
         public ShowMarkersState ShowMarkersColumn { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Mark Filters Changed")]
-        [Description("Selects when the filter list is considered changed. AddRemoveEdit excludes changes like enable, disable, and move.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorFiltersDirtiedName)]
+        [Description(Resource.OptionsBehaviorFiltersDirtiedDescription)]
         [DefaultValue(FiltersDirtiedState.Always)]
         public FiltersDirtiedState FiltersDirtied { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Remember Filter Column Layout")]
-        [Description("Remember the order and width of columns in the filter list.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorFiltersColumnLayoutName)]
+        [Description(Resource.OptionsBehaviorFiltersColumnLayoutDescription)]
         [DefaultValue(true)]
         public bool RememberFilterColumnLayout { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Tab Size")]
-        [Description("Character width of each Tab character ('\\t').")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorTabSizeName)]
+        [Description(Resource.OptionsBehaviorTabSizeDescription)]
         [DefaultValue(4)]
         [TypeConverter(typeof(TabSizeTypeConverter))]
         public int TabSize { get; set; }
 
-        [Category("Behavior")]
-        [DisplayName("Default Encoding")]
-        [Description("The character encoding used to read a file. This can be overridden by UTF byte order marks or via the View/Encoding menu.")]
+        [Category(Resource.OptionsBehaviorCategory)]
+        [DisplayName(Resource.OptionsBehaviorDefaultEncodingName)]
+        [Description(Resource.OptionsBehaviorDefaultEncodingDescription)]
         [DefaultValue("System Default")]
         [Editor(typeof(EncodingNameEditor), typeof(UITypeEditor))]
         public string DefaultEncodingName { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Window Text Color")]
-        [Description("The text color in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsWindowTextColorName)]
+        [Description(Resource.OptionsColorsAndFontsWindowTextColorDescription)]
         [DefaultValue(typeof(Color), "WindowText")]
         [XmlElement(typeof(XmlColor))]
         public Color WindowTextColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Window Color")]
-        [Description("The background color in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsWindowColorName)]
+        [Description(Resource.OptionsColorsAndFontsWindowColorDescription)]
         [DefaultValue(typeof(Color), "Window")]
         [XmlElement(typeof(XmlColor))]
         public Color WindowColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Gray Text Color")]
-        [Description("The text color used both in the Markers Column and for the grayed out text in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsGrayTextColorName)]
+        [Description(Resource.OptionsColorsAndFontsGrayTextColorDescription)]
         [DefaultValue(typeof(Color), "GrayText")]
         [XmlElement(typeof(XmlColor))]
         public Color GrayTextColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Gray Background Color")]
-        [Description("The background color used both in the Markers Column and for the grayed out text in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsGrayBackgroundColorName)]
+        [Description(Resource.OptionsColorsAndFontsGrayBackgroundColorDescription)]
         [DefaultValue(typeof(Color), "MenuBar")]
         [XmlElement(typeof(XmlColor))]
         public Color GrayBackgroundColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Highlight Text Color")]
-        [Description("The text color used for the selected lines in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsHighlightTextColorName)]
+        [Description(Resource.OptionsColorsAndFontsHighlightTextColorDescription)]
         [DefaultValue(typeof(Color), "HighlightText")]
         [XmlElement(typeof(XmlColor))]
         public Color HighlightTextColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Highlight Color")]
-        [Description("The background color used for the selected lines in the line display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsHighlightColorName)]
+        [Description(Resource.OptionsColorsAndFontsHighlightColorDescription)]
         [DefaultValue(typeof(Color), "Highlight")]
         [XmlElement(typeof(XmlColor))]
         public Color HighlightColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Filter Highlight Color")]
-        [Description("The background color used for the selected filters in the filter display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsFilterHighlightColorName)]
+        [Description(Resource.OptionsColorsAndFontsFilterHighlightColorDescription)]
         [DefaultValue(typeof(Color), "ControlDark")]
         [XmlElement(typeof(XmlColor))]
         public Color FilterHighlightColor { get; set; }
 
-        [Category("Colors and Fonts")]
-        [DisplayName("Filter Highlight Box Color")]
-        [Description("The focus box color drawn around the selected filters in the filter display area.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsFilterHighlightBoxColorName)]
+        [Description(Resource.OptionsColorsAndFontsFilterHighlightBoxColorDescription)]
         [DefaultValue(typeof(Color), "ControlDarkDark")]
         [XmlElement(typeof(XmlColor))]
         public Color FilterHighlightBoxColor { get; set; }
@@ -168,9 +168,9 @@ namespace TextAnalysisTool.NET
         /// through Serializable_LineFont.
         /// </summary>
         [XmlIgnore]
-        [Category("Colors and Fonts")]
-        [DisplayName("Line Font")]
-        [Description("The font used for displaying lines.")]
+        [Category(Resource.OptionsColorsAndFontsCategory)]
+        [DisplayName(Resource.OptionsColorsAndFontsLineFontName)]
+        [Description(Resource.OptionsColorsAndFontsLineFontDescription)]
         [TypeConverter(typeof(FontConverterNameAndSize))]
         public Font LineFont { get; set; }
         [Browsable(false)]
@@ -329,7 +329,7 @@ namespace TextAnalysisTool.NET
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
             var invalidValueMessage = string.Format(
-                "The value should be an integer between {0} and {1}.",
+                Resource.PreferencesDialogValidationError,
                 m_minimumValue,
                 m_maximumValue);
 

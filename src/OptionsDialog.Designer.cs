@@ -77,11 +77,11 @@ namespace TextAnalysisTool.NET
         private void InitializeComponent()
         {
             FullyEnabledMenuItem importMenuItem = new FullyEnabledMenuItem
-                ("&Import...", null, this.Import_Click);
+                (Resource.PreferencesDialogImport, null, this.Import_Click);
             FullyEnabledMenuItem exportMenuItem = new FullyEnabledMenuItem
-                    ("&Export...", null, this.Export_Click);
+                    (Resource.PreferencesDialogExport, null, this.Export_Click);
             FullyEnabledMenuItem defaultMenuItem = new FullyEnabledMenuItem
-                ("Restore &Defaults", null, this.Defaults_Click);
+                (Resource.PreferencesDialogDefaults, null, this.Defaults_Click);
 
             ContextMenuStrip moreContextMenu = new ContextMenuStrip();
             moreContextMenu.Items.AddRange(new ToolStripItem[]{ importMenuItem, exportMenuItem,
@@ -117,7 +117,7 @@ namespace TextAnalysisTool.NET
             this.m_okButton.Name = "m_okButton";
             this.m_okButton.Size = new System.Drawing.Size(75, 23);
             this.m_okButton.TabIndex = 6;
-            this.m_okButton.Text = "&OK";
+            this.m_okButton.Text = Resource.DialogOK;
             this.m_okButton.UseVisualStyleBackColor = true;
             // 
             // moreButton
@@ -128,7 +128,7 @@ namespace TextAnalysisTool.NET
             this.m_moreButton.Name = "m_moreButton";
             this.m_moreButton.Size = new System.Drawing.Size(75, 23);
             this.m_moreButton.TabIndex = 5;
-            this.m_moreButton.Text = "More >>";
+            this.m_moreButton.Text = Resource.DialogMore;
             this.m_moreButton.UseVisualStyleBackColor = true;
             // 
             // cancelButton
@@ -140,7 +140,7 @@ namespace TextAnalysisTool.NET
             this.m_cancelButton.Name = "m_cancelButton";
             this.m_cancelButton.Size = new System.Drawing.Size(75, 23);
             this.m_cancelButton.TabIndex = 0;
-            this.m_cancelButton.Text = "Cancel";
+            this.m_cancelButton.Text = Resource.DialogCancel;
             this.m_cancelButton.UseVisualStyleBackColor = true;
             // 
             // applyButton
@@ -152,7 +152,7 @@ namespace TextAnalysisTool.NET
             this.m_applyButton.Name = "m_applyButton";
             this.m_applyButton.Size = new System.Drawing.Size(75, 23);
             this.m_applyButton.TabIndex = 1;
-            this.m_applyButton.Text = "&Apply";
+            this.m_applyButton.Text = Resource.DialogApply;
             this.m_applyButton.UseVisualStyleBackColor = true;
             this.m_applyButton.Click += new System.EventHandler(this.Apply_Click);
             // 
@@ -174,7 +174,7 @@ namespace TextAnalysisTool.NET
             this.Name = "OptionsDialog";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "Preferences";
+            this.Text = Resource.PreferencesTitle;
             this.ResumeLayout(false);
         }
         #endregion
@@ -247,7 +247,7 @@ namespace TextAnalysisTool.NET
         {
             if (!m_lastAppliedOptions.Equals(ConfiguredOptions))
             {
-                if (CTextAnalysisTool.ShowMessageBox("The settings have been changed.\nDo you want to overwrite your changes?",
+                if (CTextAnalysisTool.ShowMessageBox(Resource.PreferencesImportChangedMessage,
                     MessageBoxIcon.Question, MessageBoxButtons.YesNo) == DialogResult.No)
                 {
                     return;
@@ -256,10 +256,10 @@ namespace TextAnalysisTool.NET
 
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
-                dialog.Filter = "XML Files (*.xml)|*.xml;|All Files (*)|*";
+                dialog.Filter = Resource.PreferencesImportExportFilter;
                 dialog.FilterIndex = m_importFilterIndex;
                 dialog.InitialDirectory = Settings.LastFileDirectory;
-                dialog.Title = "Import";
+                dialog.Title = Resource.PreferencesImportTitle;
 
                 if (DialogResult.OK == dialog.ShowDialog(this))
                 {
@@ -291,8 +291,7 @@ namespace TextAnalysisTool.NET
             // Get user's confirmation on whether to apply settings before export.
             if (!m_lastAppliedOptions.Equals(ConfiguredOptions))
             {
-                DialogResult result = CTextAnalysisTool.ShowMessageBox("The settings have been changed.\n" +
-                    "Do you wish to apply the settings before exporting them?", MessageBoxIcon.Question, MessageBoxButtons.YesNoCancel);
+                DialogResult result = CTextAnalysisTool.ShowMessageBox(Resource.PreferencesExportChangedMessage, MessageBoxIcon.Question, MessageBoxButtons.YesNoCancel);
 
                 // Apply presentation settings.
                 if (result == DialogResult.Yes)
@@ -308,10 +307,10 @@ namespace TextAnalysisTool.NET
             // Let user specify the xml file path to export settings.
             using (SaveFileDialog saveFileDialog1 = new SaveFileDialog())
             {
-                saveFileDialog1.Filter = "XML Files (*.xml)|*.xml;|All Files (*)|*";
+                saveFileDialog1.Filter = Resource.PreferencesImportExportFilter;
                 saveFileDialog1.FilterIndex = m_exportFilterIndex;
                 saveFileDialog1.InitialDirectory = Settings.LastFileDirectory;
-                saveFileDialog1.Title = "Export";
+                saveFileDialog1.Title = Resource.PreferencesExportTitle;
 
                 if (DialogResult.OK == saveFileDialog1.ShowDialog(this))
                 {

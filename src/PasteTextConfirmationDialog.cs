@@ -42,7 +42,7 @@ namespace TextAnalysisTool.NET
             OKButton.Location = new Point(194, 142);
             OKButton.Size = new Size(131, 60);
             OKButton.TabIndex = 0;
-            OKButton.Text = "&OK";
+            OKButton.Text = Resource.DialogOK;
             OKButton.UseVisualStyleBackColor = true;
             // OK sets DialogResult.OK explicitly. AcceptButton is not set, so Enter does not
             // trigger this button.
@@ -53,7 +53,7 @@ namespace TextAnalysisTool.NET
             cancelButton.Location = new Point(455, 142);
             cancelButton.Size = new Size(131, 60);
             cancelButton.TabIndex = 1;
-            cancelButton.Text = "Cancel";
+            cancelButton.Text = Resource.DialogCancel;
             cancelButton.UseVisualStyleBackColor = true;
             // Cancel returns DialogResult.No rather than Cancel. Callers must test for No or for
             // not-OK, not for Cancel.
@@ -65,7 +65,7 @@ namespace TextAnalysisTool.NET
             MessageLabel.Location = new Point(15, 21);
             MessageLabel.Size = new Size(714, 37);
             MessageLabel.TabIndex = 2;
-            MessageLabel.Text = "Replace the current text with the contents of the clipboard?";
+            MessageLabel.Text = Resource.PasteTextConfirmationMessage;
             // Enlarges the message two points above the inherited font. It is set after AutoSize,
             // so the label's measured size follows the new font.
             MessageLabel.Font = new Font(MessageLabel.Font.FontFamily, MessageLabel.Font.Size + 2);
@@ -79,7 +79,7 @@ namespace TextAnalysisTool.NET
             // The checkbox text reads "Don't show", so a checked box means stop asking.
             // DoNotAskAgainChecked returns the negation of Checked, and callers must allow for
             // that.
-            AskAgainCheckbox.Text = "&Don't show this message again.";
+            AskAgainCheckbox.Text = Resource.PasteTextConfirmationNeverAskAgainMessage;
             AskAgainCheckbox.UseVisualStyleBackColor = true;
             // 
             // PasteTextConfirmationDialog
@@ -95,8 +95,8 @@ namespace TextAnalysisTool.NET
             this.Controls.Add(this.MessageLabel);
             this.Controls.Add(this.cancelButton);
             this.Controls.Add(this.OKButton);
-            this.Name = "Confirm Paste";
-            this.Text = "Confirm Paste";
+            this.Name = Resource.PasteTextConfirmationDialogTitle;
+            this.Text = Resource.PasteTextConfirmationDialogTitle;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -81,8 +81,8 @@ namespace TextAnalysisTool.NET
 			m_mainWindow = new MainWindow(this, m_lineCollectionDisplay, m_filterCollectionDisplay);
 
 			m_loadSource = LoadSource.None;
-			m_lineSourceLong = "[No file loaded]";
-			m_lineSourceShort = "[No file loaded]";
+			m_lineSourceLong = Resource.StatusNoFileLoaded;
+			m_lineSourceShort = Resource.StatusNoFileLoaded;
 
 			// Initialize UI fonts to that set in settings.
 			UpdateUIFonts(Settings.FontSize, Settings.ZoomPercent);
@@ -166,7 +166,7 @@ namespace TextAnalysisTool.NET
 			// Cleared first so that a failed load, or any non-file source, leaves reload turned
 			// off.
 			m_currentFileName = null;
-			string errorMessageFormat = "An unexpected error occurred: {0}.";
+			string errorMessageFormat = Resource.UnexpectedError;
 			Cursor origCursor = m_mainWindow.Cursor;
 			try
 			{
@@ -175,7 +175,7 @@ namespace TextAnalysisTool.NET
 				switch (source)
 				{
 				case LoadSource.File:
-					errorMessageFormat = "An error occurred while attempting to read the file: {0}.";
+					errorMessageFormat = Resource.FileOpenError;
 					FileInfo fi = new FileInfo(data);
 					string filePath = fi.FullName;
 					m_loadSource = LoadSource.File;
@@ -189,7 +189,7 @@ namespace TextAnalysisTool.NET
 					// set before each call so an exception names the plug-in that threw it.
 					foreach (PluginWrapper pw in m_plugins)
 					{
-						errorMessageFormat = String.Format("An error occurred while attempting to read the file (via plug-in {0}): {1}.", pw.Name, "{0}");
+						errorMessageFormat = String.Format(Resource.FileOpenErrorPlugin, pw.Name, "{0}");
 						if (pw.IsFileTypeSupported(filePath))
 						{
 							r = pw.GetReaderForFile(filePath);
@@ -200,7 +200,7 @@ namespace TextAnalysisTool.NET
 					if (r == null)
 					{
 						// No one has helped us out - just do it ourselves
-						errorMessageFormat = "An error occurred while attempting to read the file: {0}.";
+						errorMessageFormat = Resource.FileOpenError;
 						// FileShare.ReadWrite lets a file that another process still holds open
 						// for writing, such as a live log, be read. The final true lets a
 						// byte-order mark override CurrentEncoding.
@@ -218,10 +218,10 @@ namespace TextAnalysisTool.NET
 					m_currentFileName = filePath;
 					break;
 				case LoadSource.Clipboard:
-					errorMessageFormat = "An error occurred while attempting to exchange data with the clipboard: {0}.";
+					errorMessageFormat = Resource.ClipboardExchangeError;
 					m_loadSource = LoadSource.Clipboard;
-					m_lineSourceLong = "Clipboard";
-					m_lineSourceShort = "Clipboard";
+					m_lineSourceLong = Resource.Clipboard;
+					m_lineSourceShort = Resource.Clipboard;
 					try
 					{
 						// GetData returns null when no Unicode text is present; StringReader then
@@ -239,14 +239,14 @@ namespace TextAnalysisTool.NET
 					}
 					catch (ArgumentNullException)
 					{
-						throw new Exception("The data on the clipboard is in an unsupported format.");
+						throw new Exception(Resource.ClipboardDataUnsupportedFormat);
 					}
 					break;
 				case LoadSource.DragDropText:
-					errorMessageFormat = "An error occurred while attempting to access the dropped data: {0}.";
+					errorMessageFormat = Resource.DragDropError;
 					m_loadSource = LoadSource.DragDropText;
-					m_lineSourceLong = "Drag-and-dropped text";
-					m_lineSourceShort = "Drag-and-dropped text";
+					m_lineSourceLong = Resource.DragDropText;
+					m_lineSourceShort = Resource.DragDropText;
 					using (TextReader sr = new StringReader(data))
 					{
 						SetCurrentEncoding("utf-8");
@@ -264,13 +264,13 @@ namespace TextAnalysisTool.NET
 					}
 					break;
 				}
-				m_mainWindow.StatusMessage = "Source: " + m_lineSourceLong;
+				m_mainWindow.StatusMessage = Resource.LineSource + m_lineSourceLong;
 			}
 			catch (Exception e)
 			{
 				ShowMessageBox(errorMessageFormat, e, MessageBoxIcon.Error);
 				m_lineCollection = new LineCollection(); // clear lines
-				m_mainWindow.StatusMessage = "[No file loaded]";
+				m_mainWindow.StatusMessage = Resource.StatusNoFileLoaded;
 				m_loadSource = LoadSource.None;
 			}
 			finally
@@ -325,8 +325,8 @@ namespace TextAnalysisTool.NET
 
 			if (m_loadSource == LoadSource.None)
 			{
-				shortName = "[No file loaded]";
-				longName = "[No file loaded]";
+				shortName = Resource.StatusNoFileLoaded;
+				longName = Resource.StatusNoFileLoaded;
 			}
 			else if (m_loadSource == LoadSource.File)
 			{
@@ -350,14 +350,14 @@ namespace TextAnalysisTool.NET
 				{
 				}
 			}
-			if (String.IsNullOrEmpty(filterFile)) filterFile = "[No filter file]";
+			if (String.IsNullOrEmpty(filterFile)) filterFile = Resource.StatusNoFilterFile;
 
 			string loadSourceShort;
 			string loadSourceLong;
 			GetLoadSourceNames(out loadSourceShort, out loadSourceLong);
 
-			m_mainWindow.Text = string.Format("{0} - {1}{2} - {3}", loadSourceShort, filterFile,
-			                                  (FilterCollection.IsDirty ? "*" : ""), "TextAnalysisTool.NET");
+			m_mainWindow.Text = string.Format(Resource.MainWindowTitleFormat, loadSourceShort, filterFile,
+			                                  (FilterCollection.IsDirty ? Resource.StatusFilterListDirtyIndicator : ""), Resource.ApplicationName);
 		}
 
 		/// <summary>
@@ -403,7 +403,7 @@ namespace TextAnalysisTool.NET
 				}
 				catch (Exception e)
 				{
-					ShowMessageBox("An error occurred while attempting to write the file: {0}.", e, MessageBoxIcon.Error);
+					ShowMessageBox(Resource.FileSaveError, e, MessageBoxIcon.Error);
 				}
 			}
 			else // Load or Append
@@ -456,7 +456,7 @@ namespace TextAnalysisTool.NET
 
                     if (unrecognisedFilters)
                     {
-                        ShowMessageBox("One or more filter types were unrecognized and have not been loaded.", MessageBoxIcon.Information);
+                        ShowMessageBox(Resource.FilterUnrecognized, MessageBoxIcon.Information);
                     }
 
 					// Load replaces the filters and counts as clean. Append adds to them and
@@ -483,13 +483,13 @@ namespace TextAnalysisTool.NET
 					// message.
 					if (e is ApplicationException || e is XmlException || e is FormatException || e is OverflowException || e is ArgumentOutOfRangeException)
 					{
-						details = String.Format("The file is not a valid {0} filter file.", "TextAnalysisTool.NET");
+						details = String.Format(Resource.FilterFileParseError, Resource.ApplicationName);
 					}
 					else
 					{
 						details = e.Message;
 					}
-					ShowMessageBox("An error occurred while attempting to read the file: {0}.", StringExtensions.ShortenPath(fileName, MaxPathShownInError), details, MessageBoxIcon.Error);
+					ShowMessageBox(Resource.FileOpenError, StringExtensions.ShortenPath(fileName, MaxPathShownInError), details, MessageBoxIcon.Error);
 					// A failed Load removes all current filters; a failed Append keeps them.
 					if (op == FiltersFileOperations.Load) m_filterCollection.RemoveAll();
 				}
@@ -520,7 +520,7 @@ namespace TextAnalysisTool.NET
 			}
 			catch (Exception e)
 			{
-				ShowMessageBox("An error occurred while attempting to write the file: {0}.", e, MessageBoxIcon.Error);
+				ShowMessageBox(Resource.FileSaveError, e, MessageBoxIcon.Error);
 			}
 			finally
 			{
@@ -539,7 +539,7 @@ namespace TextAnalysisTool.NET
 			}
 			catch (ExternalException e)
 			{
-				ShowMessageBox("An error occurred while attempting to exchange data with the clipboard: {0}.", e, MessageBoxIcon.Error);
+				ShowMessageBox(Resource.ClipboardExchangeError, e, MessageBoxIcon.Error);
 			}
 		}
 
@@ -816,7 +816,7 @@ namespace TextAnalysisTool.NET
 				}
 				catch (Exception e)
 				{
-					ShowMessageBox(String.Format("An error occurred while attempting to load plug-in file {0}: {{0}}.", file), e, MessageBoxIcon.Error);
+					ShowMessageBox(String.Format(Resource.PluginLoadError, file), e, MessageBoxIcon.Error);
 				}
 			}
 			// Sorted before the settings menu is built, so the menu order and the order plug-ins
@@ -859,14 +859,14 @@ namespace TextAnalysisTool.NET
 							}
 							else
 							{
-								ShowMessageBox("A /Config flag has already been supplied on the command line. Ignoring file: {0}.", specifiedValue, MessageBoxIcon.Warning);
+								ShowMessageBox(Resource.ArgumentErrorMultipleConfigs, specifiedValue, MessageBoxIcon.Warning);
 							}
 						}
 						else if (String.Equals("line", recognizedArg) && (!String.IsNullOrEmpty(specifiedValue)))
 						{
 							if (!Int32.TryParse(specifiedValue, out lineNumberToSelect) || lineNumberToSelect <= 0)
 							{
-								ShowMessageBox("The value of the /Line command line argument could not be parsed into a positive integer. Ignoring.", MessageBoxIcon.Warning);
+								ShowMessageBox(Resource.ArgumentErrorInvalidLineNumber, MessageBoxIcon.Warning);
 							}
 						}
 						else if (String.Equals("clipboard", recognizedArg))
@@ -881,7 +881,7 @@ namespace TextAnalysisTool.NET
 						}
 						else
 						{
-							ShowMessageBox("The following command line argument is not recognized and will be ignored: {0}.", arg, MessageBoxIcon.Error);
+							ShowMessageBox(Resource.ArgumentUnrecognized, arg, MessageBoxIcon.Error);
 						}
 					}
 					else
@@ -916,13 +916,13 @@ namespace TextAnalysisTool.NET
 
 		public static void ShowMessageBox(string message, MessageBoxIcon icon)
 		{
-			MessageBox.Show(message, "TextAnalysisTool.NET", MessageBoxButtons.OK, icon);
+			MessageBox.Show(message, Resource.ApplicationName, MessageBoxButtons.OK, icon);
 		}
 
 		public static DialogResult ShowMessageBox(string message,
 		                                          MessageBoxIcon icon, MessageBoxButtons buttons)
 		{
-			return MessageBox.Show(message, "TextAnalysisTool.NET", buttons, icon);
+			return MessageBox.Show(message, Resource.ApplicationName, buttons, icon);
 		}
 
 		public static void ShowMessageBox(string message, string details, MessageBoxIcon icon)
@@ -947,11 +947,11 @@ namespace TextAnalysisTool.NET
 				string messageFormat;
 				if (e is SecurityException)
 				{
-					messageFormat = "Sorry, a system security exception has occurred and the application is about to terminate!\n\nThe most common cause of this problem is attempting to run the application from a network share (by default the .NET Framework does not allow this).  Please copy the executable to your machine and try again.  If the error persists, please report this problem.";
+					messageFormat = Resource.UnhandledSecurityException;
 				}
 				else
 				{
-					messageFormat = String.Format("Sorry, an unhandled exception has occurred and the application is about to terminate!\n\nPlease report this problem and include the following details:\n\n{0} - {1}\n{2}", Assembly.GetExecutingAssembly().FullName, ReleaseVersionString, e.ToString());
+					messageFormat = String.Format(Resource.UnhandledException, Assembly.GetExecutingAssembly().FullName, ReleaseVersionString, e.ToString());
 				}
 				ShowMessageBox(messageFormat, MessageBoxIcon.Error);
 				Application.Exit();
