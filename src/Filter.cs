@@ -371,7 +371,7 @@ namespace TextAnalysisTool.NET
                 // The value is 1-based in the file. "1" becomes marker 0, and only 1 to 8 pass the
                 // range check below.
                 int marker = int.Parse(markerNode.Value, System.Globalization.CultureInfo.CurrentCulture) - 1;
-                Utility.ThrowExceptionIf((marker < 0) || (8 <= marker), null, typeof(ApplicationException));
+                Utility.ThrowExceptionIf((marker < 0) || (LineCollection.maxMark <= marker), null, typeof(ApplicationException));
 
                 return new MarkedFilter(enabled, excluding, foregroundColor, backgroundColor, marker, description);
             }

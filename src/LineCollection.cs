@@ -423,11 +423,9 @@ namespace TextAnalysisTool.NET
             {
                 bool includeLineNumber = 0 < numberDigits;
 
-                // The 9 matches the one space plus maxMark marker characters that are written
-                // below.
                 var totalDescriptorLength = (numberDigits
                     + (includeLineNumber ? 1 : 0)
-                    + (includeMarkers ? 9 : 0));
+                    + (includeMarkers ? 1 + LineCollection.maxMark : 0));
 
                 var totalLength = totalDescriptorLength + Length;
                 // One static buffer is shared by all lines and only grows, so the method is not

@@ -100,7 +100,7 @@ namespace TextAnalysisTool.NET
 
 			this.ContextMenuStrip							= new ContextMenuStrip();
 			this.ContextMenuStrip.Items.Add( new ToolStripLabel( Resource.ToggleMarker ) );
-			for( int n=0; n<8; n++ )
+			for( int n=0; n<LineCollection.maxMark; n++ )
 				this.ContextMenuStrip.Items.Add( MarkerMenu( n ) );
 			this.ContextMenuStrip.Opening					+= ContextMenuStrip_Opening;
 
@@ -206,7 +206,7 @@ namespace TextAnalysisTool.NET
 				Point screenPt					= Cursor.Position;
 				Point localPt						= PointToClient( screenPt );
 				int index								= lineCollectionDisplay.IndexFromPoint( localPt );
-				if( -1 != index )
+				if( ListBox.NoMatches != index )
 				{
 					var lines							= this.CurrentDisplayLines;
 					int lineNumber					= lines.LineNumbersInCollection[ index ];
@@ -803,9 +803,6 @@ namespace TextAnalysisTool.NET
 			int selectedIndex					= this.GetSelectedIndex();
 			var currentDisplayLines		= CurrentDisplayLines;
 
-			const Keys OemCloseBrackets = Keys.Oem6;
-			const Keys OemOpenBrackets = Keys.Oem4;
-
 			Keys key									= Keys.KeyCode & e.KeyData;
 			switch( key )
 			{
@@ -908,7 +905,7 @@ namespace TextAnalysisTool.NET
 				// Zoom in
 				case Keys.Add:
 				case Keys.Oemplus:
-				case OemCloseBrackets:
+				case Keys.OemCloseBrackets:
 				{
 					if( e.Control )
 					{
@@ -920,7 +917,7 @@ namespace TextAnalysisTool.NET
 				// Zoom out
 				case Keys.Subtract:
 				case Keys.OemMinus:
-				case OemOpenBrackets:
+				case Keys.OemOpenBrackets:
 				{
 					if( e.Control )
 					{

@@ -170,12 +170,11 @@ namespace TextAnalysisTool.NET
             m_menuEditCopy = new FullyEnabledMenuItem(
                 Resource.MenuEditCopy, null, copyClickEvent,
                 Keys.Control | Keys.C);
-            // A hidden second item lets a second shortcut share the Copy handler, which a single
-            // item cannot do. The key flags OR together into one key code: 0x20|0x08|0x04|0x01 =
-            // 0x2D.
+            // A hidden second item lets a second shortcut (Ctrl+Insert) share the Copy handler,
+            // which a single item cannot do.
             m_menuEditCopyLegacy = new FullyEnabledMenuItem(
                 "", null, copyClickEvent,
-                Keys.Control | Keys.Space | Keys.Back | Keys.MButton | Keys.LButton);
+                Keys.Control | Keys.Insert);
             // Hidden items still fire their shortcut while their parent menu is in the strip.
             // Their Enabled state is kept equal to the visible item's in Menu_Opening.
             m_menuEditCopyLegacy.Visible = false;
@@ -184,11 +183,10 @@ namespace TextAnalysisTool.NET
             m_menuEditPaste = new FullyEnabledMenuItem(
                 Resource.MenuEditPaste, null, pasteClickEvent,
                 Keys.Control | Keys.V);
-            // This is the Shift variant of the same combined key code, routed to the Paste
-            // handler.
+            // Shift+Insert, routed to the Paste handler.
             m_menuEditPasteLegacy = new FullyEnabledMenuItem(
                 "", null, pasteClickEvent,
-                Keys.Shift | Keys.Space | Keys.Back | Keys.MButton | Keys.LButton);
+                Keys.Shift | Keys.Insert);
             m_menuEditPasteLegacy.Visible = false;
 
             // Copy Filters and Paste Filters share the Copy and Paste handlers. Those handlers
@@ -302,13 +300,11 @@ namespace TextAnalysisTool.NET
 
             m_menuViewZoomReset = new FullyEnabledMenuItem(
                 Resource.MenuViewZoomReset, null, ViewZoomReset_Click,
-                Keys.Control | Keys.Space | Keys.ShiftKey);
+                Keys.Control | Keys.D0);
 
-            // Each arrow key code is built from flags. Here 0x20|0x04|0x01 = 0x25 matches the
-            // "Ctrl+Left" display string, and Right, Up and Down add up to 0x27, 0x26 and 0x28.
             m_menuViewFilterListLeft = new FullyEnabledMenuItem(
                 Resource.Left, null, ViewFilterList_Click,
-                Keys.Control | Keys.Space | Keys.MButton | Keys.LButton);
+                Keys.Control | Keys.Left);
             // The Tag holds the DockStyle that ViewFilterList_Click applies and that Menu_Opening
             // compares with Settings.FilterListLocation.
             m_menuViewFilterListLeft.Tag = DockStyle.Left;
@@ -316,19 +312,19 @@ namespace TextAnalysisTool.NET
 
             m_menuViewFilterListRight = new FullyEnabledMenuItem(
                 Resource.Right, null, ViewFilterList_Click,
-                Keys.Control | Keys.Space | Keys.MButton | Keys.RButton | Keys.LButton);
+                Keys.Control | Keys.Right);
             m_menuViewFilterListRight.Tag = DockStyle.Right;
             m_menuViewFilterListRight.ShortcutKeyDisplayString = Resource.CtrlRight;
 
             m_menuViewFilterListTop = new FullyEnabledMenuItem(
                 Resource.Top, null, ViewFilterList_Click,
-                Keys.Control | Keys.Space | Keys.MButton | Keys.RButton);
+                Keys.Control | Keys.Up);
             m_menuViewFilterListTop.Tag = DockStyle.Top;
             m_menuViewFilterListTop.ShortcutKeyDisplayString = Resource.CtrlUp;
 
             m_menuViewFilterListBottom = new FullyEnabledMenuItem(
                 Resource.Bottom, null, ViewFilterList_Click,
-                Keys.Control | Keys.Space | Keys.Back);
+                Keys.Control | Keys.Down);
             m_menuViewFilterListBottom.Tag = DockStyle.Bottom;
             m_menuViewFilterListBottom.ShortcutKeyDisplayString = Resource.CtrlDown;
 
