@@ -190,14 +190,14 @@ namespace TextAnalysisTool.NET
                 var dlg = new ColorDialog
                 {
                     AllowFullOpen = true,
-                    Color = m_colorsArray[(int) m_customColorIndex],
+                    Color = m_colorsArray[m_customColorIndex],
                     CustomColors = GetCustomColors(this.m_chooseBackgroundColors),
                 };
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     // On cancel the slot keeps its previous colour, which is Color.Empty until a
                     // custom colour has been chosen.
-                    this.m_colorsArray[(int)(m_customColorIndex)] = dlg.Color;
+                    this.m_colorsArray[m_customColorIndex] = dlg.Color;
                 }
                 dlg.Dispose();
             }            

@@ -161,7 +161,7 @@ namespace TextAnalysisTool.NET
         {
             // AddRemoveEdit marks the set dirty only for destructive changes. Always also marks
             // it dirty for enabling, disabling and reordering.
-            if (((Settings.FiltersDirtied == FiltersDirtiedState.AddRemoveEdit) & destructive) ||
+            if (((Settings.FiltersDirtied == FiltersDirtiedState.AddRemoveEdit) && destructive) ||
                 (Settings.FiltersDirtied == FiltersDirtiedState.Always))
             {
                 IsDirty = true;

@@ -360,19 +360,17 @@ namespace TextAnalysisTool.NET
         {
             int selectedIndex = SelectedItems.Count > 0 ? SelectedItems[0].Index : -1;
             bool linesVisible = m_textAnalysisTool.LinesLoaded && m_textAnalysisTool.LinesVisible; 
-            // The find commands need a selected filter and visible loaded lines; the
-            // non-short-circuit & has the same result here because both sides are bools without
-            // side effects.
-            m_menuFindDialog.Enabled = (-1 != selectedIndex) & linesVisible;
-            m_menuFindPrev.Enabled = (-1 != selectedIndex) & linesVisible;
-            m_menuFindNext.Enabled = (-1 != selectedIndex) & linesVisible;
+            // The find commands need a selected filter and visible loaded lines.
+            m_menuFindDialog.Enabled = (-1 != selectedIndex) && linesVisible;
+            m_menuFindPrev.Enabled = (-1 != selectedIndex) && linesVisible;
+            m_menuFindNext.Enabled = (-1 != selectedIndex) && linesVisible;
             m_menuMoveUp.Enabled = 0 < selectedIndex;
             // Move Down needs a row below the first selected one. Moving acts only on the first
             // selection.
             m_menuMoveDown.Enabled = -1 != selectedIndex && selectedIndex + 1 < m_filterCollection.Filters.Count;
-            m_menuEdit.Enabled = !(-1 == selectedIndex);
-            m_menuRemove.Enabled = !(-1 == selectedIndex);
-            m_menuCopy.Enabled = !(-1 == selectedIndex);
+            m_menuEdit.Enabled = -1 != selectedIndex;
+            m_menuRemove.Enabled = -1 != selectedIndex;
+            m_menuCopy.Enabled = -1 != selectedIndex;
             m_menuPaste.Enabled = Clipboard.ContainsData(CLIPBOARD_DATA_FILTER_FORMAT);
         }
 

@@ -253,9 +253,7 @@ namespace TextAnalysisTool.NET
             }
             // The caption is counted only in the height; controls in m_minHeightControls add their
             // height and vertical margins.
-            int captionHeight = SystemInformation.CaptionHeight;
-
-            int minFormHeight = captionHeight
+            int minFormHeight = SystemInformation.CaptionHeight
                                 + this.Padding.Top
                                 + this.Padding.Bottom
                                 + (2 * SystemInformation.BorderSize.Height)
@@ -324,7 +322,7 @@ namespace TextAnalysisTool.NET
             // m_validInput stays true unless the override itself changes it.
             if (!ValidateMarkerInput())
             {
-                // Inputs representing markers (less, greater, equal) are validated by an overridden function.
+                // Inputs representing markers are validated by an overridden function.
                 // The remaining code handles regular text inputs.
                 if (find.Length == 0)
                 {
@@ -333,15 +331,12 @@ namespace TextAnalysisTool.NET
                 }
                 else if (m_regularExpressionCheckBase.Checked)
                 {
-                    // local references for string compiled to a regular expression object
-                    RegexOptions regexOptions = MatchesTextFilter.DefaultRegexOptions;
                     // The Regex is built only to test the syntax and is discarded. It uses the
                     // filter's own default options so a pattern accepted here parses the same way
                     // when matching.
                     try
                     {
-                        // use temporary compiled regex object to check the syntax and setup the find string
-                        Regex regex = new Regex(find, regexOptions);
+                        new Regex(find, MatchesTextFilter.DefaultRegexOptions);
                     }
                     catch (ArgumentException e)
                     {

@@ -540,7 +540,7 @@ namespace TextAnalysisTool.NET
 			const int padding			= 3;
 
 			// Clip all item_bounds to the draw area
-			var numbersRect				= new Rectangle( e.Bounds.X, e.Bounds.Y, (int)TextRenderer.MeasureText( metaData, e.Font ).Width + padding*2, TextRenderer.MeasureText( metaData, e.Font ).Height );
+			var numbersRect				= new Rectangle( e.Bounds.X, e.Bounds.Y, TextRenderer.MeasureText( metaData, e.Font ).Width + padding*2, TextRenderer.MeasureText( metaData, e.Font ).Height );
 			var dataRect					= new Rectangle( numbersRect.Right, e.Bounds.Y, e.Bounds.Width - numbersRect.Width, e.Bounds.Height );
 			// Only the visible part of the text area gets the background and the focus rectangle,
 			// which keeps the fill small for very wide rows.
@@ -723,7 +723,6 @@ namespace TextAnalysisTool.NET
 			// OnResize is not passed to the base class. Repainting on resize comes from
 			// ResizeRedraw; this only sets the page size of the external scrollbar.
 			m_scrollBar.LargeChange = this.ClientSize.Height / this.ItemHeight;
-			return;
 		}
 
 		int[] GetSelectedLineNumbers()
@@ -995,7 +994,7 @@ namespace TextAnalysisTool.NET
 							horizPos		= Math.Min( horizPos, MaxWidthOfTextInPixels );
 							// The position has to fit the 16-bit high word of WParam, and it is
 							// capped at MaxWidthOfTextInPixels, which is below 65536.
-							CallSendMessage( WM_HSCROLL, (int)SB_THUMBPOSITION | ( ( horizPos & 0xFFFF) << 16 ), 0 );
+							CallSendMessage( WM_HSCROLL, SB_THUMBPOSITION | ( ( horizPos & 0xFFFF) << 16 ), 0 );
 						}
 						else
 						{

@@ -1398,18 +1398,11 @@ namespace TextAnalysisTool.NET
             }
             else if (menuItem == m_menuViewFilterListLocation)
             {
-                foreach (object obj in m_menuViewFilterListLocation.DropDownItems)
+                foreach (object dropDownItem in m_menuViewFilterListLocation.DropDownItems)
                 {
-                    if (obj is FullyEnabledMenuItem)
+                    if (dropDownItem is FullyEnabledMenuItem item && item.Tag is DockStyle dockStyle)
                     {
-                        DockStyle dockStyle;
-                        FullyEnabledMenuItem item = (FullyEnabledMenuItem)obj;
-                        object tag = item.Tag;
-                        if (tag is DockStyle)
-                        {
-                            dockStyle = (DockStyle)tag;
-                            item.Checked = (dockStyle == Settings.FilterListLocation);
-                        }
+                        item.Checked = (dockStyle == Settings.FilterListLocation);
                     }
                 }
             }
@@ -1431,9 +1424,9 @@ namespace TextAnalysisTool.NET
             }
             else if (menuItem == m_menuViewEncoding)
             {
-                foreach (object obj in m_menuViewEncoding.DropDownItems)
+                foreach (object dropDownItem in m_menuViewEncoding.DropDownItems)
                 {
-                    if (obj is FullyEnabledMenuItem item)
+                    if (dropDownItem is FullyEnabledMenuItem item)
                     {
                         // note: we stash a short name in the menu's Tag, and compare it to the web/IANA name, as that provides the best matches
                         if (item.Tag is string encodingShortName)

@@ -266,9 +266,7 @@ namespace TextAnalysisTool.NET
                 HighlightTextColor = this.HighlightTextColor,
                 LineFont = CTextAnalysisTool.SafeCreateFont(
                     this.LineFont.FontFamily.Name,
-                    this.LineFont.Size,
-                    100,
-                    null),
+                    this.LineFont.Size),
                 DefaultEncodingName = DefaultEncodingName,
             };
         }
@@ -339,7 +337,7 @@ namespace TextAnalysisTool.NET
                 try
                 {
                     // Convert.ToInt32 throws OverflowException for strings outside the int range.
-                    i = (int)Convert.ToInt32(value);
+                    i = Convert.ToInt32(value);
                 }
                 catch (Exception exception) when (exception is FormatException || exception is OverflowException)
                 {

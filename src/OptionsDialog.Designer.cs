@@ -96,10 +96,7 @@ namespace TextAnalysisTool.NET
             // 
             // propertyGrid
             // 
-            this.m_propertyGrid.Anchor = System.Windows.Forms.AnchorStyles.Top;
-            this.m_propertyGrid.Anchor |= System.Windows.Forms.AnchorStyles.Bottom;
-            this.m_propertyGrid.Anchor |= System.Windows.Forms.AnchorStyles.Left;
-            this.m_propertyGrid.Anchor |= System.Windows.Forms.AnchorStyles.Right;
+            this.m_propertyGrid.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.m_propertyGrid.Location = new System.Drawing.Point(12, 12);
             this.m_propertyGrid.Name = "m_propertyGrid";
             this.m_propertyGrid.PropertySort = System.Windows.Forms.PropertySort.Categorized;
@@ -110,8 +107,7 @@ namespace TextAnalysisTool.NET
             // 
             // okButton
             // 
-            this.m_okButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.m_okButton.Anchor |= System.Windows.Forms.AnchorStyles.Right;
+            this.m_okButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.m_okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.m_okButton.Location = new System.Drawing.Point(136, 388);
             this.m_okButton.Name = "m_okButton";
@@ -122,8 +118,7 @@ namespace TextAnalysisTool.NET
             // 
             // moreButton
             // 
-            this.m_moreButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.m_moreButton.Anchor |= System.Windows.Forms.AnchorStyles.Left;
+            this.m_moreButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.m_moreButton.Location = new System.Drawing.Point(12, 388);
             this.m_moreButton.Name = "m_moreButton";
             this.m_moreButton.Size = new System.Drawing.Size(75, 23);
@@ -133,8 +128,7 @@ namespace TextAnalysisTool.NET
             // 
             // cancelButton
             // 
-            this.m_cancelButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.m_cancelButton.Anchor |= System.Windows.Forms.AnchorStyles.Right;
+            this.m_cancelButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.m_cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.m_cancelButton.Location = new System.Drawing.Point(217, 388);
             this.m_cancelButton.Name = "m_cancelButton";
@@ -145,8 +139,7 @@ namespace TextAnalysisTool.NET
             // 
             // applyButton
             // 
-            this.m_applyButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.m_applyButton.Anchor |= System.Windows.Forms.AnchorStyles.Right;
+            this.m_applyButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.m_applyButton.Enabled = false;
             this.m_applyButton.Location = new System.Drawing.Point(298, 388);
             this.m_applyButton.Name = "m_applyButton";
@@ -263,7 +256,7 @@ namespace TextAnalysisTool.NET
 
                 if (DialogResult.OK == dialog.ShowDialog(this))
                 {
-                    OptionsBehaviorProperties optionsBehaviorProperties = new OptionsBehaviorProperties();
+                    OptionsBehaviorProperties optionsBehaviorProperties;
 
                     // Only remember the new filter index and last file directory if we are successful in opening the file.
                     m_importFilterIndex = dialog.FilterIndex;

@@ -96,29 +96,25 @@ namespace TextAnalysisTool.NET
         public string GetFileTypeDescription()
         {
             // Returns null after a failure or once the plug-in is disabled.
-            object o = CallPluginSafely(typeof(string), m_GetFileTypeDescription, null, null);
-            return ((string)o);
+            return ((string)CallPluginSafely(typeof(string), m_GetFileTypeDescription, null, null));
         }
 
         public string GetFileTypePattern()
         {
-            object o = CallPluginSafely(typeof(string), m_GetFileTypePattern, null, null);
-            return ((string)o);
+            return ((string)CallPluginSafely(typeof(string), m_GetFileTypePattern, null, null));
         }
 
         public bool IsFileTypeSupported(string fileName)
         {
             // The failure value is false, so a failing or disabled plug-in claims no files; the
             // cast cannot fail because false is boxed as Boolean.
-            object o = CallPluginSafely(typeof(Boolean), m_IsFileTypeSupported, new object[] { fileName }, false);
-            return ((bool)(o));
+            return ((bool)CallPluginSafely(typeof(Boolean), m_IsFileTypeSupported, new object[] { fileName }, false));
         }
 
         public TextReader GetReaderForFile(string fileName)
         {
             // Null after a failure or once disabled; callers have to handle a null reader.
-            object o = CallPluginSafely(typeof(TextReader), m_GetReaderForFile, new object[] { fileName }, null);
-            return ((TextReader)(o));
+            return ((TextReader)CallPluginSafely(typeof(TextReader), m_GetReaderForFile, new object[] { fileName }, null));
         }
 
         public Form GetSettingsDialog()
@@ -130,8 +126,7 @@ namespace TextAnalysisTool.NET
                 return (null);
             }
 
-            object o = CallPluginSafely(typeof(Form), m_GetSettingsDialog, null, null);
-            return ((Form)(o));
+            return ((Form)CallPluginSafely(typeof(Form), m_GetSettingsDialog, null, null));
         }
 
         // Private methods.

@@ -551,12 +551,13 @@ namespace TextAnalysisTool.NET
         private static MemoryStream ConvertToHtmlClipboardFormat(string s)
         {
         	// Code adapted from sample
-            byte[] string_data = Encoding.UTF8.GetBytes(s);
+            byte[] fragmentBytes = Encoding.UTF8.GetBytes(s);
             // See http://msdn.microsoft.com/library/en-us/winui/winui/windowsuserinterface/dataexchange/clipboard/htmlclipboardformat.asp
         	string headermask =
                 "Version:1.0\nStartHTML:{0:d10}\nEndHTML:{1:d10}\nStartFragment:{2:d10}\nEndFragment:{3:d10}\n";
-            // Each {n:d10} placeholder is 8 chars in the mask but expands to 10 digits, so the
-            // formatted header is longer than the mask; the offsets rely on this fixed width.
+            // Each of the four {n:d10} placeholders is 7 chars in the mask but expands to 10 digits,
+            // so the formatted header is 12 chars longer than the mask; the offsets rely on this
+            // fixed width.
             const int bytecount = 12; // 10 digits + '\n' + 1 because the indexes seems to start at 1 rather than 0?  (Stolen from sample code.)
             string htmlstart = "<html>\n<body>\n<!--StartFragment -->\n";
             string htmlend = "<!--EndFragment -->\n</body>\n</html>";
@@ -564,19 +565,19 @@ namespace TextAnalysisTool.NET
             // it. The header and wrapper text are ASCII, so their char counts equal their byte
             // counts.
             int headerlength = headermask.Length + bytecount;
-            // Example: a 5-byte fragment gives htmllength = headerlength + 37 + 5 + 35.
-            int htmllength = headerlength + htmlstart.Length + string_data.Length + htmlend.Length;
+            // Example: a 5-byte fragment gives htmllength = headerlength + 36 + 5 + 35.
+            int htmllength = headerlength + htmlstart.Length + fragmentBytes.Length + htmlend.Length;
             int starthtml = headerlength;  // As per format (with 1-index?!?)
             int startfragment = headerlength + htmlstart.Length;
             // Only the fragment is measured in bytes; a non-ASCII line makes this larger than
             // s.Length.
-            int endfragment = startfragment + string_data.Length;
-            string header = string.Format(headermask, headerlength, htmllength, startfragment, endfragment);
+            int endfragment = startfragment + fragmentBytes.Length;
+            string header = string.Format(headermask, starthtml, htmllength, startfragment, endfragment);
 
             byte[][] blocks = new byte[][] {
                                                Encoding.UTF8.GetBytes(header),
                                                Encoding.UTF8.GetBytes(htmlstart),
-                                               string_data,
+                                               fragmentBytes,
                                                Encoding.UTF8.GetBytes(htmlend)
                                            };
         	int totalLength = 0;
@@ -672,8 +673,7 @@ namespace TextAnalysisTool.NET
 			{
 				if (DialogResult.OK == fd.ShowDialog(m_mainWindow))
 				{
-					List<Filter> newFilters = fd.FilterList;
-					m_filterCollection.Replace(selectedFilters, newFilters);
+					m_filterCollection.Replace(selectedFilters, fd.FilterList);
 				}
 			}
 		}
@@ -850,10 +850,10 @@ namespace TextAnalysisTool.NET
 						{
 							if (!haveOverriddenSettings)
 							{
-								OptionsBehaviorProperties ImportedSettings = new OptionsBehaviorProperties();
-								if (Settings.ImportConfiguration(specifiedValue, out ImportedSettings))
+								OptionsBehaviorProperties importedSettings;
+								if (Settings.ImportConfiguration(specifiedValue, out importedSettings))
 								{
-									m_mainWindow.UpdateSettingsChanged(ImportedSettings);
+									m_mainWindow.UpdateSettingsChanged(importedSettings);
 								}
 								haveOverriddenSettings = true;
 							}
@@ -1012,8 +1012,7 @@ namespace TextAnalysisTool.NET
 
 		public void UpdateUIFonts(float newFontSize, int zoomPercent = 100)
 		{
-			Font newFilterFont = new Font(m_filterCollectionDisplay.Font.FontFamily, newFontSize * (zoomPercent / 100f));
-			m_filterCollectionDisplay.Font = newFilterFont;
+			m_filterCollectionDisplay.Font = new Font(m_filterCollectionDisplay.Font.FontFamily, newFontSize * (zoomPercent / 100f));
 			m_filterCollectionDisplay.Refresh();
 		}
 
