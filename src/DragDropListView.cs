@@ -177,25 +177,25 @@ namespace TextAnalysisTool.NET
             }
         }
 
-        private bool HandleLMouseDown(IntPtr WParam, IntPtr LParam)
+        private bool HandleLMouseDown(IntPtr wParam, IntPtr lParam)
         {
             bool handled = false;
 
-            int lparam = (int)LParam;
+            int point = (int)lParam;
             // Coordinates are the low and high 16 bits of LParam and are taken as unsigned; a
             // negative coordinate is not handled.
-            int x = lparam & 0xFFFF;
-            int y = lparam >> 16;
+            int x = point & 0xFFFF;
+            int y = point >> 16;
             var clickedItem = this.GetItemAt(x, y);
 
             if (clickedItem != null)
             {
-                if (WParam == (IntPtr)MK_LBUTTON_CTRL)
+                if (wParam == (IntPtr)MK_LBUTTON_CTRL)
                 {
                     clickedItem.Selected = !clickedItem.Selected;
                     handled = true;
                 }
-                else if (WParam == (IntPtr)MK_LBUTTON_SHIFT)
+                else if (wParam == (IntPtr)MK_LBUTTON_SHIFT)
                 {
                     this.SelectItemRange(clickedItem.Index);
                     handled = true;

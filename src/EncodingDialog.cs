@@ -20,7 +20,7 @@ namespace TextAnalysisTool.NET
         private TextBox m_encodingNameTextBox;
 
         private bool m_validInput;
-        private bool m_validateInput = true;
+        private bool m_validationEnabled = true;
 
         private bool m_isSystemDefault;
         private string m_originalEncodingName;
@@ -82,7 +82,7 @@ namespace TextAnalysisTool.NET
         {
             m_validInput = true;
 
-            if (!m_validateInput)
+            if (!m_validationEnabled)
             {
                 m_errorProvider.Clear();
             }
@@ -150,22 +150,22 @@ namespace TextAnalysisTool.NET
             ((System.ComponentModel.ISupportInitialize)(this.m_encodingsGrid)).BeginInit();
             this.SuspendLayout();
             // 
-            // m_systemDefaultButton
+            // m_systemDefaultRadio
             // 
             this.m_systemDefaultRadio.AutoSize = true;
             this.m_systemDefaultRadio.Location = new System.Drawing.Point(12, 12);
-            this.m_systemDefaultRadio.Name = "m_systemDefaultButton";
+            this.m_systemDefaultRadio.Name = "m_systemDefaultRadio";
             this.m_systemDefaultRadio.Size = new System.Drawing.Size(96, 17);
             this.m_systemDefaultRadio.TabIndex = 0;
             this.m_systemDefaultRadio.TabStop = true;
             this.m_systemDefaultRadio.UseVisualStyleBackColor = true;
-            this.m_systemDefaultRadio.Click += new System.EventHandler(this.m_systemDefaultButton_Click);
+            this.m_systemDefaultRadio.Click += new System.EventHandler(this.m_systemDefaultRadio_Click);
             // 
-            // m_encodingButton
+            // m_encodingRadio
             // 
             this.m_encodingRadio.AutoSize = true;
             this.m_encodingRadio.Location = new System.Drawing.Point(12, 36);
-            this.m_encodingRadio.Name = "m_encodingButton";
+            this.m_encodingRadio.Name = "m_encodingRadio";
             this.m_encodingRadio.Size = new System.Drawing.Size(101, 17);
             this.m_encodingRadio.TabIndex = 1;
             this.m_encodingRadio.TabStop = true;
@@ -185,8 +185,8 @@ namespace TextAnalysisTool.NET
             this.m_encodingsGrid.DataSource = new SortableBindingList<EncodingInfo>(Encoding.GetEncodings().ToList());
 
             // Cell events leave out the column headers and the empty space below the rows.
-            this.m_encodingsGrid.CellClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_Click);
-            this.m_encodingsGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_DoubleClick);
+            this.m_encodingsGrid.CellClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_CellClick);
+            this.m_encodingsGrid.CellDoubleClick += new DataGridViewCellEventHandler(this.m_encodingsGrid_CellDoubleClick);
             this.m_encodingsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             // 
             // m_encodingNameTextBox
@@ -235,17 +235,17 @@ namespace TextAnalysisTool.NET
 
         }
 
-        void m_systemDefaultButton_Click(object sender, EventArgs e)
+        void m_systemDefaultRadio_Click(object sender, EventArgs e)
         {
             // Turning validation off keeps the handler from unchecking the System Default radio
             // when the text changes. It also clears any error and enables OK. The flag must be set
             // back to true afterwards so typed names are checked again.
-            m_validateInput = false;
+            m_validationEnabled = false;
             m_encodingNameTextBox.Text = Encoding.Default.WebName;
-            m_validateInput = true;
+            m_validationEnabled = true;
         }
 
-        void m_encodingsGrid_Click(object sender, DataGridViewCellEventArgs e)
+        void m_encodingsGrid_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.RowIndex < 0) return;
             m_encodingRadio.Checked = true;
@@ -261,7 +261,7 @@ namespace TextAnalysisTool.NET
             }
         }
 
-        void m_encodingsGrid_DoubleClick(object sender, DataGridViewCellEventArgs e)
+        void m_encodingsGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.RowIndex < 0) return;
             m_encodingRadio.Checked = true;

@@ -294,7 +294,7 @@ namespace TextAnalysisTool.NET
             }
         }
 
-        public void DoFind(FilterFindAction tag)
+        public void DoFind(FilterFindAction action)
         {
             // The index bound guards against a row that no longer has a matching filter after the
             // collection shrinks.
@@ -307,13 +307,13 @@ namespace TextAnalysisTool.NET
                 // nothing.
                 if (filteredLines != null)
                 {
-                    if (tag == FilterFindAction.Load)
+                    if (action == FilterFindAction.Load)
                     {
                         m_textAnalysisTool.ShowFindDialog(false, filter);
                     }
                     else
                     {
-                        bool searchUp = tag == FilterFindAction.Previous;
+                        bool searchUp = action == FilterFindAction.Previous;
                         m_lineCollectionDisplay.ListBox.FindNextMatch(filter, searchUp);
                     }
                 }
@@ -322,8 +322,8 @@ namespace TextAnalysisTool.NET
 
         void Find_Click(object sender, EventArgs e)
         {
-            FilterFindAction tag = (FilterFindAction)((FullyEnabledMenuItem)sender).Tag;
-            DoFind(tag);
+            FilterFindAction action = (FilterFindAction)((FullyEnabledMenuItem)sender).Tag;
+            DoFind(action);
         }
 
         public void CacheColumnLayout()

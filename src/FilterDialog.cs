@@ -325,11 +325,11 @@ namespace TextAnalysisTool.NET
         /// <param name="e">Infomation about the event</param>
         private void FilterTypeCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
-            bool marker = MarkerTypeSelected;
-            m_textCombo.Enabled = !marker;
-            m_caseSensitiveCheck.Enabled = !marker;
-            m_regularExpressionCheck.Enabled = !marker;
-            m_markerCombo.Enabled = marker;
+            bool markerTypeSelected = MarkerTypeSelected;
+            m_textCombo.Enabled = !markerTypeSelected;
+            m_caseSensitiveCheck.Enabled = !markerTypeSelected;
+            m_regularExpressionCheck.Enabled = !markerTypeSelected;
+            m_markerCombo.Enabled = markerTypeSelected;
             ValidateInput(sender, e);
         }
 

@@ -384,8 +384,8 @@ namespace TextAnalysisTool.NET
                 {
                     // Writes the digits from the right end: with numberDigits 5 and 123, the
                     // result is "  123".
-                    var iSource = lenDiff + numberDigits - i - 1;
-                    output[iSource] = (char)('0' + lineNumber % 10);
+                    var digitIndex = lenDiff + numberDigits - i - 1;
+                    output[digitIndex] = (char)('0' + lineNumber % 10);
                     lineNumber /= 10;
                 }
 

@@ -145,13 +145,13 @@ namespace TextAnalysisTool.NET
 		{
 			// The marker items are enabled only when at least one row is selected, because
 			// toggling acts on the selection.
-			bool selectedIdx = ( 0 < CallSendMessage(LB_GETSELCOUNT, 0, 0) );
+			bool anyLineSelected = ( 0 < CallSendMessage(LB_GETSELCOUNT, 0, 0) );
 			foreach( var menuItem in ( (ContextMenuStrip)sender ).Items )
 			{
 				var ourItem = menuItem as FullyEnabledMenuItem;
 				if( null != ourItem )
 				{
-					ourItem.Enabled = selectedIdx;
+					ourItem.Enabled = anyLineSelected;
 				}
 			}
 		}
@@ -448,21 +448,21 @@ namespace TextAnalysisTool.NET
 			if( -1 == m_currentlySelectedLineNumber )
 				return;
 
-			int index = this.CurrentDisplayLines.GetNextMatchingLineNumberInCollection( m_currentlySelectedLineNumber, find, reverse );
+			int matchingLineNumber = this.CurrentDisplayLines.GetNextMatchingLineNumberInCollection( m_currentlySelectedLineNumber, find, reverse );
 			// A wrap-around, or no other match at all, beeps but still selects the match unless it
 			// is -1.
-			if( ( index < m_currentlySelectedLineNumber && !reverse ) ||
-					( index > m_currentlySelectedLineNumber &&  reverse ) ||
-					( index == m_currentlySelectedLineNumber ) )
+			if( ( matchingLineNumber < m_currentlySelectedLineNumber && !reverse ) ||
+					( matchingLineNumber > m_currentlySelectedLineNumber &&  reverse ) ||
+					( matchingLineNumber == m_currentlySelectedLineNumber ) )
 			{
 				if( Settings.BeepOnSearchEnd )
 				{
 					System.Media.SystemSounds.Beep.Play();
 				}
 			}
-			if( -1 != index )
+			if( -1 != matchingLineNumber )
 			{
-				this.SelectLineNumber( index );
+				this.SelectLineNumber( matchingLineNumber );
 			}
 		}
 
@@ -568,8 +568,8 @@ namespace TextAnalysisTool.NET
 			TextRenderer.DrawText( e.Graphics, line, e.Font, dataRect, foreColor, backColor, TextFormatFlags.NoPrefix );
 
 			// Draw focus rect for clipbounds
-			var cb							= new DrawItemEventArgs( e.Graphics, e.Font, clipRect, e.Index, e.State, e.ForeColor, e.BackColor );
-			cb.DrawFocusRectangle();
+			var focusArgs							= new DrawItemEventArgs( e.Graphics, e.Font, clipRect, e.Index, e.State, e.ForeColor, e.BackColor );
+			focusArgs.DrawFocusRectangle();
 		}
 
 		void GetLineColors( int lineNumber, bool selected, out Color foreColor, out Color backColor )
@@ -621,7 +621,7 @@ namespace TextAnalysisTool.NET
 			var result = new List<string>();
 			if( m_filteredLines.IsLineNumberInCollection( lineNumber ) )
 			{
-				int num = 0;
+				int filterIndex = 0;
 				foreach( Filter f in m_textAnalysisTool.FilterCollection.Filters )
 				{
 					if( f.Enabled
@@ -636,7 +636,7 @@ namespace TextAnalysisTool.NET
 						// The letter is the filter's position in the whole collection, counted
 						// over disabled and excluding filters too, so it matches the A..Z keyboard
 						// shortcuts. From position 26 on, the number is shown.
-						string letter = ( num < 26 ) ? ( (char)( 'a' + num ) ).ToString() : num.ToString();
+						string letter = ( filterIndex < 26 ) ? ( (char)( 'a' + filterIndex ) ).ToString() : filterIndex.ToString();
 						if( string.IsNullOrEmpty( f.Description ) )
 						{
 							result.Add( string.Format( Resource.UnnamedFilterLineTooltip, letter ) );
@@ -646,7 +646,7 @@ namespace TextAnalysisTool.NET
 							result.Add( string.Format( Resource.NamedFilterLineTooltip, f.Description, letter ) );
 						}
 					}
-					num++;
+					filterIndex++;
 				}
 			}
 
@@ -686,10 +686,10 @@ namespace TextAnalysisTool.NET
 			}
 		}
 
-		public void SelectIndex( int number )
+		public void SelectIndex( int index )
 		{
 			CallSendMessage( LB_SETSEL, 0, -1 );
-			CallSendMessage( LB_SETSEL, 1, number );
+			CallSendMessage( LB_SETSEL, 1, index );
 			this.OnSelectedIndexChanged( EventArgs.Empty );
 		}
 
@@ -759,11 +759,11 @@ namespace TextAnalysisTool.NET
 				// non-negative when stepping back from 0. The search stops after one full cycle
 				// back at the start.
 				i						= ( i + step + numberOfItems ) % numberOfItems;
-				int ln			= lines[ i ];
-				if( ( -1 != matchMarker && currentDisplayLines.IsLineMarkedBy( ln, matchMarker ) ) ||
-						( null != matchFilter && matchFilter.FilteredLines.IsLineNumberInCollection( ln ) ) )
+				int lineNumber			= lines[ i ];
+				if( ( -1 != matchMarker && currentDisplayLines.IsLineMarkedBy( lineNumber, matchMarker ) ) ||
+						( null != matchFilter && matchFilter.FilteredLines.IsLineNumberInCollection( lineNumber ) ) )
 				{
-					SelectLineNumber( ln );
+					SelectLineNumber( lineNumber );
 					break;
 				}
 				else
@@ -986,11 +986,11 @@ namespace TextAnalysisTool.NET
 						else if( Keys.Shift == Control.ModifierKeys )
 						{
 							int currentPos	= GetScrollPos( this.Handle, SB_HORZ );
-							int lineLength	= 25;
+							int charactersPerWheelClick	= 25;
 							// One click moves about 25 character widths; for example, 8.0 px per
 							// character gives 200 px per click. Wheel up (positive) scrolls left.
-							int newPos		= wheelClicks * (int)( this.m_characterWidthInPixels * lineLength );
-							int horizPos	= Math.Max( 0, currentPos - newPos );
+							int scrollDistance		= wheelClicks * (int)( this.m_characterWidthInPixels * charactersPerWheelClick );
+							int horizPos	= Math.Max( 0, currentPos - scrollDistance );
 							horizPos		= Math.Min( horizPos, MaxWidthOfTextInPixels );
 							// The position has to fit the 16-bit high word of WParam, and it is
 							// capped at MaxWidthOfTextInPixels, which is below 65536.

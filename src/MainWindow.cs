@@ -434,8 +434,8 @@ namespace TextAnalysisTool.NET
             FullyEnabledMenuItem helpAbout = new FullyEnabledMenuItem(
                 Resource.MenuHelpAbout, null, HelpAbout_Click);
 
-            FullyEnabledMenuItem helpHelp = new FullyEnabledMenuItem(Resource.MenuHelp);
-            helpHelp.DropDownItems.AddRange(
+            FullyEnabledMenuItem menuHelp = new FullyEnabledMenuItem(Resource.MenuHelp);
+            menuHelp.DropDownItems.AddRange(
                 new ToolStripItem[]
                 {
                     helpDocumentation,
@@ -455,7 +455,7 @@ namespace TextAnalysisTool.NET
                     m_menuEdit,
                     m_menuView,
                     m_menuFilter,
-                    helpHelp
+                    menuHelp
                 });
 
 
@@ -1347,7 +1347,7 @@ namespace TextAnalysisTool.NET
         /// </summary>
         private void Menu_Opening(object sender, EventArgs e)
         {
-            bool linesLoaded = m_textAnalysisTool.LinesVisible;
+            bool linesVisible = m_textAnalysisTool.LinesVisible;
             bool filtersSelected = m_filterCollectionDisplay.FiltersSelected;
             // Clipboard state is read on each opening, so Paste reflects whatever is on the
             // clipboard at that moment.
@@ -1358,14 +1358,14 @@ namespace TextAnalysisTool.NET
             if (menuItem == m_menuFile)
             {
                 m_menuFileReload.Enabled = m_textAnalysisTool.ReloadLinesPossible;
-                m_menuFileSaveCurrentLines.Enabled = linesLoaded;
+                m_menuFileSaveCurrentLines.Enabled = linesVisible;
                 m_menuFileSaveFilters.Enabled = !string.IsNullOrEmpty(m_textAnalysisTool.FilterFileName);
             }
             else if (menuItem == m_menuEdit)
             {
                 bool filterFocused = m_filterCollectionDisplay.Focused;
                 bool filterSelected = null != m_filterCollectionDisplay.SelectedFilter;
-                m_menuEditCopy.Enabled = linesLoaded || filtersSelected;
+                m_menuEditCopy.Enabled = linesVisible || filtersSelected;
                 // The hidden shortcut items get the same Enabled state as the visible items, so
                 // their shortcuts are disabled at the same times.
                 m_menuEditCopyLegacy.Enabled
@@ -1375,13 +1375,13 @@ namespace TextAnalysisTool.NET
                     = m_menuEditPaste.Enabled;
                 m_menuEditCopyFilters.Enabled = filterFocused && filterSelected;
                 m_menuEditPasteFilters.Enabled = FilterCollectionDisplay.ClipboardContainsFilters;
-                m_menuEditSelectAll.Enabled = linesLoaded;
-                m_menuEditFind.Enabled = linesLoaded;
-                m_menuEditFindReverse.Enabled = linesLoaded;
-                bool findPossible = linesLoaded && m_textAnalysisTool.FindNextMatchPossible;
+                m_menuEditSelectAll.Enabled = linesVisible;
+                m_menuEditFind.Enabled = linesVisible;
+                m_menuEditFindReverse.Enabled = linesVisible;
+                bool findPossible = linesVisible && m_textAnalysisTool.FindNextMatchPossible;
                 m_menuEditFindPrevious.Enabled = findPossible;
                 m_menuEditFindNext.Enabled = findPossible;
-                m_menuEditGoTo.Enabled = linesLoaded;
+                m_menuEditGoTo.Enabled = linesVisible;
             }
             else if (menuItem == m_menuView)
             {
@@ -1711,9 +1711,9 @@ namespace TextAnalysisTool.NET
 
                 // Windows accelerator keys can only go up to ten: 1-9 and 0.
                 string accelerator = ((i + 1) < 10) ? "&" : string.Empty;
-                string fileListPath = string.Format("{0}{1} {2}", accelerator, i + 1, shortenedPath);
+                string menuItemText = string.Format("{0}{1} {2}", accelerator, i + 1, shortenedPath);
 
-                recentItemsMenu.DropDownItems.Add(new FullyEnabledMenuItem(fileListPath, null, recentItemsMenu_Click));
+                recentItemsMenu.DropDownItems.Add(new FullyEnabledMenuItem(menuItemText, null, recentItemsMenu_Click));
             }
 
             recentItemsMenu.DropDownItems.Add(new ToolStripSeparator());
@@ -1792,7 +1792,7 @@ namespace TextAnalysisTool.NET
                     PasteTextConfirmationDialog pasteDialog = new PasteTextConfirmationDialog();
                     okToPaste = DialogResult.OK == pasteDialog.ShowDialog();
 
-                    if (!pasteDialog.DoNotAskAgainChecked)
+                    if (!pasteDialog.AskAgain)
                     {
                         if (okToPaste)
                         {

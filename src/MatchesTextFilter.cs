@@ -20,7 +20,7 @@ namespace TextAnalysisTool.NET
         /// Set in InitializeAccepts. Case-insensitive Accepts calls made without it dereference
         /// null.
         /// </summary>
-        private CompareInfo m_cultureInfo;
+        private CompareInfo m_compareInfo;
 
         #endregion
 
@@ -75,7 +75,7 @@ namespace TextAnalysisTool.NET
         {
             // The current culture is captured once per filtering pass, so every line in the pass
             // compares the same way.
-            m_cultureInfo = CultureInfo.CurrentCulture.CompareInfo;
+            m_compareInfo = CultureInfo.CurrentCulture.CompareInfo;
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace TextAnalysisTool.NET
                 {
                     // The case-insensitive path folds case with the culture captured in
                     // InitializeAccepts.
-                    return (-1 != m_cultureInfo.IndexOf(lineText, Text, CompareOptions.IgnoreCase));
+                    return (-1 != m_compareInfo.IndexOf(lineText, Text, CompareOptions.IgnoreCase));
                 }
             }
             else

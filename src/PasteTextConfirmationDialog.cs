@@ -17,7 +17,7 @@ namespace TextAnalysisTool.NET
         private Button OKButton;
         private Button cancelButton;
         private Label MessageLabel;
-        private CheckBox AskAgainCheckbox;
+        private CheckBox DoNotAskAgainCheckbox;
 
         #endregion
 
@@ -33,7 +33,7 @@ namespace TextAnalysisTool.NET
             OKButton = new Button();
             cancelButton = new Button();
             MessageLabel = new Label();
-            AskAgainCheckbox = new CheckBox();
+            DoNotAskAgainCheckbox = new CheckBox();
 
             SuspendLayout();
             // 
@@ -70,17 +70,15 @@ namespace TextAnalysisTool.NET
             // so the label's measured size follows the new font.
             MessageLabel.Font = new Font(MessageLabel.Font.FontFamily, MessageLabel.Font.Size + 2);
             //
-            // AskAgainCheckbox
+            // DoNotAskAgainCheckbox
             //
-            AskAgainCheckbox.AutoSize = true;
-            AskAgainCheckbox.Location = new Point(20, 75);
-            AskAgainCheckbox.Size = new Size(95, 20);
-            AskAgainCheckbox.TabIndex = 3;
+            DoNotAskAgainCheckbox.AutoSize = true;
+            DoNotAskAgainCheckbox.Location = new Point(20, 75);
+            DoNotAskAgainCheckbox.Size = new Size(95, 20);
+            DoNotAskAgainCheckbox.TabIndex = 3;
             // The checkbox text reads "Don't show", so a checked box means stop asking.
-            // DoNotAskAgainChecked returns the negation of Checked, and callers must allow for
-            // that.
-            AskAgainCheckbox.Text = Resource.PasteTextConfirmationNeverAskAgainMessage;
-            AskAgainCheckbox.UseVisualStyleBackColor = true;
+            DoNotAskAgainCheckbox.Text = Resource.PasteTextConfirmationNeverAskAgainMessage;
+            DoNotAskAgainCheckbox.UseVisualStyleBackColor = true;
             // 
             // PasteTextConfirmationDialog
             // 
@@ -91,7 +89,7 @@ namespace TextAnalysisTool.NET
             // ClientSize.
             this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowOnly;
             this.ClientSize = new System.Drawing.Size(737, 176);
-            this.Controls.Add(this.AskAgainCheckbox);
+            this.Controls.Add(this.DoNotAskAgainCheckbox);
             this.Controls.Add(this.MessageLabel);
             this.Controls.Add(this.cancelButton);
             this.Controls.Add(this.OKButton);
@@ -115,17 +113,12 @@ namespace TextAnalysisTool.NET
         /// <summary>
         /// Gets bool value indicating whether to ask again next time.
         /// </summary>
-        /// <value>Do not ask again.</value>
-        public bool DoNotAskAgainChecked
+        /// <value>False when the "Don't show" box is checked.</value>
+        public bool AskAgain
         {
-            // Returns the negation of Checked. A checked "Don't show" box therefore yields false
-            // here.
             get
             {
-                // We are doing a negation as the checkbox is inverse of the checkbox in MainForm, however we are retaining the opposite
-                // in property/message table since we later map this property value to the setting 'WarnBeforePaste'
-                // !WarnBeforePaste ==> DoNotAskAgainChecked.
-                return !AskAgainCheckbox.Checked;
+                return !DoNotAskAgainCheckbox.Checked;
             }
         }
 

@@ -131,7 +131,7 @@ namespace TextAnalysisTool.NET
 
         // Private methods.
 
-        private object CallPluginSafely(Type t, MethodInfo mi, object[] oa, object failedReturn)
+        private object CallPluginSafely(Type returnType, MethodInfo method, object[] arguments, object failedReturn)
         {
             // Returned unchanged when the plug-in is already disabled, so no call is made and no
             // further message is shown.
@@ -149,7 +149,7 @@ namespace TextAnalysisTool.NET
                         // Invoke wraps any exception thrown inside the plug-in in a
                         // TargetInvocationException; the inner one is thrown on so the
                         // FileLoadException filter below can see it.
-                        returnValue = mi.Invoke(m_pluginInstance, oa);
+                        returnValue = method.Invoke(m_pluginInstance, arguments);
                     }
                     catch (TargetInvocationException ex)
                     {
@@ -158,7 +158,7 @@ namespace TextAnalysisTool.NET
                     }
 
                     // Make sure the return type is correct.
-                    Utility.ThrowExceptionIf(!t.IsAssignableFrom(returnValue.GetType()), null);
+                    Utility.ThrowExceptionIf(!returnType.IsAssignableFrom(returnValue.GetType()), null);
                 }
                 catch (FileLoadException)
                 {
@@ -177,7 +177,7 @@ namespace TextAnalysisTool.NET
                 }
             }
 
-            // The cast in each caller relies on this being either a value of type t or
+            // The cast in each caller relies on this being either a value of type returnType or
             // failedReturn.
             return (returnValue);
         }

@@ -411,7 +411,7 @@ namespace TextAnalysisTool.NET
 				try
 				{
                     ArrayList filters = new ArrayList();
-                    bool foundFilteredLines = false, showOnlyFilteredLines = false; // Support for filter files from early versions of TAT .NET.
+                    bool foundShowOnlyFilteredLines = false, showOnlyFilteredLines = false; // Support for filter files from early versions of TAT .NET.
                     bool unrecognisedFilters = false;
 					using (TextReader tr = new StreamReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 					{
@@ -430,8 +430,8 @@ namespace TextAnalysisTool.NET
 		                    ToolBox.Utility.ThrowExceptionIf("TextAnalysisTool.NET" != xd.DocumentElement.Name, null, typeof(ApplicationException));
 		                    ToolBox.Utility.ThrowExceptionIf(xd.DocumentElement.Attributes.GetNamedItem("version") == null, null, typeof(ApplicationException));
 
-		                    XmlNode shouldBeFilteredLinesNode = xd.DocumentElement.Attributes.GetNamedItem("showOnlyFilteredLines");
-		                    if (shouldBeFilteredLinesNode != null) { foundFilteredLines = true; showOnlyFilteredLines = Boolean.Parse(shouldBeFilteredLinesNode.Value); }
+		                    XmlNode showOnlyFilteredLinesNode = xd.DocumentElement.Attributes.GetNamedItem("showOnlyFilteredLines");
+		                    if (showOnlyFilteredLinesNode != null) { foundShowOnlyFilteredLines = true; showOnlyFilteredLines = Boolean.Parse(showOnlyFilteredLinesNode.Value); }
 
 		                    XmlNodeList filterListNodes = xd.DocumentElement.SelectNodes("filters");
 		                    ToolBox.Utility.ThrowExceptionIf(1 != filterListNodes.Count, null, typeof(ApplicationException));
@@ -472,7 +472,7 @@ namespace TextAnalysisTool.NET
 					}
 
                     // Support for filter files from early versions of TAT .NET.
-                    if (foundFilteredLines) m_lineCollectionDisplay.ListBox.ShowOnlyFilteredLines = showOnlyFilteredLines;
+                    if (foundShowOnlyFilteredLines) m_lineCollectionDisplay.ListBox.ShowOnlyFilteredLines = showOnlyFilteredLines;
 					FilterFileName = fileName;
 				}
 				catch (Exception e)
@@ -532,10 +532,10 @@ namespace TextAnalysisTool.NET
 		{
 			try
 			{
-                DataObject areg = new DataObject();
-                areg.SetData(DataFormats.Html, ConvertToHtmlClipboardFormat(m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(true)));
-                areg.SetData(DataFormats.UnicodeText, m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(false));
-				Clipboard.SetDataObject(areg, true);
+                DataObject dataObject = new DataObject();
+                dataObject.SetData(DataFormats.Html, ConvertToHtmlClipboardFormat(m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(true)));
+                dataObject.SetData(DataFormats.UnicodeText, m_lineCollectionDisplay.ListBox.GetSelectedLinesAsString(false));
+				Clipboard.SetDataObject(dataObject, true);
 			}
 			catch (ExternalException e)
 			{
@@ -838,15 +838,15 @@ namespace TextAnalysisTool.NET
 					Match m = commandLineArgsDecoder.Match(arg);
 					if (m.Success)
 					{
-						string recognizedArg = m.Result("${option}").ToLower();
+						string option = m.Result("${option}").ToLower();
 						string specifiedValue = m.Result("${value}");
-						if (String.Equals("filters", recognizedArg) && (!String.IsNullOrEmpty(specifiedValue)))
+						if (String.Equals("filters", option) && (!String.IsNullOrEmpty(specifiedValue)))
 						{
 							// Passing false appends, so several /filters arguments combine rather
 							// than replace one another.
 							LoadFiltersFromFile(specifiedValue, false);
 						}
-						else if (String.Equals("config", recognizedArg) && (!String.IsNullOrEmpty(specifiedValue)))
+						else if (String.Equals("config", option) && (!String.IsNullOrEmpty(specifiedValue)))
 						{
 							if (!haveOverriddenSettings)
 							{
@@ -862,14 +862,14 @@ namespace TextAnalysisTool.NET
 								ShowMessageBox(Resource.ArgumentErrorMultipleConfigs, specifiedValue, MessageBoxIcon.Warning);
 							}
 						}
-						else if (String.Equals("line", recognizedArg) && (!String.IsNullOrEmpty(specifiedValue)))
+						else if (String.Equals("line", option) && (!String.IsNullOrEmpty(specifiedValue)))
 						{
 							if (!Int32.TryParse(specifiedValue, out lineNumberToSelect) || lineNumberToSelect <= 0)
 							{
 								ShowMessageBox(Resource.ArgumentErrorInvalidLineNumber, MessageBoxIcon.Warning);
 							}
 						}
-						else if (String.Equals("clipboard", recognizedArg))
+						else if (String.Equals("clipboard", option))
 						{
 							// Only the first line source counts, whether clipboard or file; later
 							// ones are ignored without a message.
@@ -944,16 +944,16 @@ namespace TextAnalysisTool.NET
 		{
 			try
 			{
-				string messageFormat;
+				string message;
 				if (e is SecurityException)
 				{
-					messageFormat = Resource.UnhandledSecurityException;
+					message = Resource.UnhandledSecurityException;
 				}
 				else
 				{
-					messageFormat = String.Format(Resource.UnhandledException, Assembly.GetExecutingAssembly().FullName, ReleaseVersionString, e.ToString());
+					message = String.Format(Resource.UnhandledException, Assembly.GetExecutingAssembly().FullName, ReleaseVersionString, e.ToString());
 				}
-				ShowMessageBox(messageFormat, MessageBoxIcon.Error);
+				ShowMessageBox(message, MessageBoxIcon.Error);
 				Application.Exit();
 			}
 			catch (Exception)

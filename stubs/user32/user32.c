@@ -25,9 +25,9 @@ static MonoMethod *find_method( const char *name, int param_count )
 		char path[4096];
 		dladdr( (void *)find_method, &info );
 		snprintf( path, sizeof( path ), "%s", info.dli_fname );
-		char *name = strrchr( path, '/' );
-		name = name ? name + 1 : path;
-		snprintf( name, sizeof( path ) - ( name - path ), "User32StandIn.dll" );
+		char *file_name = strrchr( path, '/' );
+		file_name = file_name ? file_name + 1 : path;
+		snprintf( file_name, sizeof( path ) - ( file_name - path ), "User32StandIn.dll" );
 		MonoAssembly *assembly = mono_domain_assembly_open( mono_domain_get(), path );
 		standin_class = mono_class_from_name( mono_assembly_get_image( assembly ), "User32StandIn", "User32" );
 	}
