@@ -148,7 +148,7 @@ namespace TextAnalysisTool.NET
             m_filterTypeCombo.Items.Add(Resource.FilterMatchesText);
             m_filterTypeCombo.Items.Add(Resource.FilterMatchesMarker);
             m_filterTypeCombo.SelectedIndex = c_textTypeIndex;
-            for (int marker = 1; marker <= 8; marker++)
+            for (int marker = 1; marker <= LineCollection.maxMark; marker++)
             {
                 m_markerCombo.Items.Add(marker.ToString(CultureInfo.CurrentCulture));
             }
@@ -346,7 +346,7 @@ namespace TextAnalysisTool.NET
                 int marker;
                 if (!(m_multipleMarkers && (Resource.MultipleValuesComboboxText == m_markerCombo.Text))
                     && !(int.TryParse(m_markerCombo.Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out marker)
-                         && (1 <= marker) && (marker <= 8)))
+                         && (1 <= marker) && (marker <= LineCollection.maxMark)))
                 {
                     m_validInput = false;
                     m_errorProvider.SetError(m_markerCombo, "The marker must be a number from 1 to 8");
