@@ -212,7 +212,7 @@ namespace TextAnalysisTool.NET
 
         /// <summary>
         /// Replaces the specified filter.
-        /// m_fOld is the filter in the list not the new filter that was checked.
+        /// fOld is the filter in the list not the new filter that was checked.
         /// </summary>
         /// <param name="fOld">The filter to replace.</param>
         /// <param name="fNew">The filter to replace with.</param>

@@ -16,7 +16,7 @@ namespace TextAnalysisTool.NET
     /// </summary>
     /// <remarks>
     /// This base class provides all common logic <see cref="FindDialog"/> and
-    /// <see cref="FilterFindDialog"/>, except for logic for which separate designer-generated forms are
+    /// <see cref="FilterDialog"/>, except for logic for which separate designer-generated forms are
     /// required. The assumption is that subclasses are in separate designer-generated source files, and this
     /// base class takes the ui elements created by the designer as inputs in the sub-class's constructor,
     /// and then performs common validation. To reduce the chances of sub-class designer code conflicts,

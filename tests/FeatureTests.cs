@@ -10,9 +10,9 @@ using Xunit;
 namespace TextAnalysisTool.NET.Tests
 {
     /// <summary>
-    /// One test a job, through the menus and the program's own classes as its window joins them.
+    /// One test for each feature, through the menus and the program's own classes as its window joins them.
     /// </summary>
-    public class JobTests
+    public class FeatureTests
     {
         static readonly string[] Lines = { "error one", "warn two", "error three", "info four" };
 
