@@ -187,19 +187,20 @@ namespace TextAnalysisTool.NET
             // one up; it must be set once setup is done.
             if (Initialized && ((SelectedIndex) == m_customColorIndex))
             {
-                var dlg = new ColorDialog
+                using (var dlg = new ColorDialog
                 {
                     AllowFullOpen = true,
                     Color = m_colorsArray[m_customColorIndex],
                     CustomColors = GetCustomColors(this.m_chooseBackgroundColors),
-                };
-                if (dlg.ShowDialog() == DialogResult.OK)
+                })
                 {
-                    // On cancel the slot keeps its previous colour, which is Color.Empty until a
-                    // custom colour has been chosen.
-                    this.m_colorsArray[m_customColorIndex] = dlg.Color;
+                    if (dlg.ShowDialog() == DialogResult.OK)
+                    {
+                        // On cancel the slot keeps its previous colour, which is Color.Empty until
+                        // a custom colour has been chosen.
+                        this.m_colorsArray[m_customColorIndex] = dlg.Color;
+                    }
                 }
-                dlg.Dispose();
             }            
         }
 

@@ -1789,21 +1789,22 @@ namespace TextAnalysisTool.NET
                     // Bring the main window forward before showing the prompt, in case it is not on top
                     Focus();
                     Activate();
-                    PasteTextConfirmationDialog pasteDialog = new PasteTextConfirmationDialog();
-                    okToPaste = DialogResult.OK == pasteDialog.ShowDialog();
-
-                    if (!pasteDialog.AskAgain)
+                    using (PasteTextConfirmationDialog pasteDialog = new PasteTextConfirmationDialog())
                     {
-                        if (okToPaste)
+                        okToPaste = DialogResult.OK == pasteDialog.ShowDialog();
+
+                        if (!pasteDialog.AskAgain)
                         {
-                            Settings.PasteTextOverwrite = PasteTextOverwriteEnum.OverwriteAlwaysDontAsk;
-                        }
-                        else
-                        {
-                            Settings.PasteTextOverwrite = PasteTextOverwriteEnum.OverwriteNeverDontAsk;
+                            if (okToPaste)
+                            {
+                                Settings.PasteTextOverwrite = PasteTextOverwriteEnum.OverwriteAlwaysDontAsk;
+                            }
+                            else
+                            {
+                                Settings.PasteTextOverwrite = PasteTextOverwriteEnum.OverwriteNeverDontAsk;
+                            }
                         }
                     }
-                    pasteDialog.Dispose();
                 }
 
                 // User clicked Cancel: cancel pasting.
